@@ -1,0 +1,89 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>
+/// 2D segment in the XY plane; vec is fixed at construction, so later changes to the points do not
+/// update it.
+/// </summary>
+public class LineSegment2D
+{
+    public Vector2 point1;
+    public Vector2 point2;
+    public Vector2 vec;
+
+    public LineSegment2D(Vector2 p1, Vector2 p2)
+    {
+        point1 = p1;
+        point2 = p2;
+        vec = p2 - p1;
+    }
+
+    public Vector2 Normal
+    {
+        get
+        {
+            // Left-hand perpendicular: (1,0) gives (0,1).
+            return new Vector2(-vec.y, vec.x).normalized;
+        }
+    }
+
+    public float Magnitude
+    {
+        get
+        {
+            return vec.magnitude;
+        }
+    }
+
+    public Vector3 MiddlePoint
+    {
+        get
+        {
+            return (point1 + point2) / 2; 
+        }
+    }
+
+    public float Angle
+    {
+        get
+        {
+            // Direction in degrees from the +x axis, range -180 to 180; (0,1) gives 90.
+            return Mathf.Atan2(vec.y, vec.x) * Mathf.Rad2Deg;
+        }
+    }
+    public bool IsIntersect(LineSegment lineSegment)
+    {
+        return false;
+    }
+
+    public bool IsAngleLessThan(LineSegment lineSegment, float minAngle)
+    {
+        return false;
+    }
+
+    public bool IsDistanceThan(Vector2 point, float distance)
+    {
+        Vector2 vecP = point2 - point;
+        // Perpendicular distance to the infinite line, plus a projection check that keeps the
+        // point within the segment's span.
+        if (Mathf.Abs(Vector3.Dot(vecP, Normal)) < distance)
+        {
+            float t1 = Vector2.Dot(vec, point - point1) / Vector2.Dot(vec, vec);
+            if (t1 >= 0 && t1 <= 1)
+            {
+                return true;
+            }
+        }
+        return false;
+    }
+
+    /// <summary>
+    /// Distance to the infinite line, not the segment: a point past an endpoint still gets its
+    /// perpendicular distance.
+    /// </summary>
+    public float Distance(Vector2 point)
+    {
+        Vector2 vecP = point2 - point;
+        return Mathf.Abs(Vector3.Dot(vecP, Normal));
+    }
+}

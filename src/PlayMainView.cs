@@ -1,0 +1,435 @@
+using RalsaLio;
+using RalsaLio.Utils;
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>
+/// Booster bar: each booster is limited both by owned item count and by remaining uses this level.
+/// </summary>
+public class PlayMainView : View<PlayMainView>
+{
+
+    private GuanjiaModel guanjiaModel;
+    private ItemModel itemModel;  //道具表
+
+    private Button selectedBtn; // 当前被选定道具按钮
+    private Button stepBackBtn;
+    private Button verElimiteBtn;
+    private Button horElimiteBtn;
+    private Button hammerBtn;
+    private Button magicBtn;
+    private Button reflashBtn;
+
+    private Button pauseBtn;
+
+    protected override void Init()
+    {
+        #region 一些初始化
+        // Reads the controller's model, so this view must be created after InitScene has set
+        // guanjiaModel.
+        guanjiaModel = ((MainController) controller).guanjiaModel;
+
+        itemModel = Model.GetModel(typeof(ItemModel)) as ItemModel;
+        #endregion
+
+        #region 绑定按键
+        // 撤退
+        stepBackBtn = mRootGO.transform.Find("Panel daoju/Button stepback").GetComponent<Button>();
+        // Undo and reshuffle apply at once, unlike the other boosters, which are first selected
+        // and then spent when a piece is chosen.
+        stepBackBtn.onClick.AddListener(() => {
+            UnitySingleton<AudioManager>.Instance.PlaySound("Sound/click btn");
+            var qipanView = ((MainController) this.controller).qipanView;
+            // Boosters are ignored while the board is not accepting swaps, for example during
+            // eliminations.
+            if (!qipanView.enableExchange)
+            {
+                return;
+            }
+
+            // The per-level limit is checked before the item count, so a player out of uses is
+            // never sent to the shop.
+            if (guanjiaModel.StepBackResidualTimes > 0)
+            {
+                if (itemModel.GetItem(4).count > 0)
+                {
+                    // 不存在历史
+                    if (!guanjiaModel.HasHistoryRecord())
+                    {
+                       Toast.Show("Can not step back");
+                        return;
+                    }
+
+                    // STEP_BACK is sent before the item and use counts are spent.
+                    SendMessage("STEP_BACK");
+                    itemModel.UseItem(4);
+                    guanjiaModel.StepBackResidualTimes--;
+                    UpdateView();
+
+                    Singleton<GameStateMgr>.Instance.chooseProp = ChooseProp.None;
+                    UnChooseUI();
+                }
+                else
+                {
+                    SendMessage("BUY_ITEM", itemModel.GetItem(4));
+                }
+            }
+            else
+            {
+                Toast.Show("It has been used three times.");
+            }
+        });
+
+
+        // 竖直消除
+        verElimiteBtn = mRootGO.transform.Find("Panel daoju/Button missile ver").GetComponent<Button>();
+        verElimiteBtn.onClick.AddListener(() =>
+        {
+            UnitySingleton<AudioManager>.Instance.PlaySound("Sound/click btn");
+            // Clicking the already-selected booster deselects it instead of selecting it again.
+            if (selectedBtn == verElimiteBtn)
+            {
+                CancelUseProp();
+                return;
+            }
+            
+            //如果棋盘无法交换，则无法使用道具
+            var qipanView = ((MainController) this.controller).qipanView;
+            if (!qipanView.enableExchange)
+            {
+                return;
+            }
+
+            if (guanjiaModel.VerEliminationResidualTimes > 0)
+            {
+                // Selecting only marks the booster; item and use counts drop later in
+                // SubOneVerEliminationProp when a piece is hit.
+                if (itemModel.GetItem(5).count > 0)
+                {
+                    ChooseBtn(verElimiteBtn);
+                    Singleton<GameStateMgr>.Instance.chooseProp = ChooseProp.VerElimination;
+                }
+                else
+                {
+                    SendMessage("BUY_ITEM", itemModel.GetItem(5));
+                }
+            }
+            else
+            {
+                Toast.Show("It has been used three times.");
+            }
+        });
+
+        // 水平消除
+        horElimiteBtn = mRootGO.transform.Find("Panel daoju/Button missile hor").GetComponent<Button>();
+        horElimiteBtn.onClick.AddListener(() =>
+        {
+            UnitySingleton<AudioManager>.Instance.PlaySound("Sound/click btn");
+            if (selectedBtn == horElimiteBtn)
+            {
+                CancelUseProp();
+                return;
+            }
+            //如果棋盘无法交换，则无法使用道具
+            var qipanView = ((MainController) this.controller).qipanView;
+            if (!qipanView.enableExchange)
+            {
+                return;
+            }
+
+            if (guanjiaModel.HorEliminationResidualTimes > 0)
+            {
+                if (itemModel.GetItem(6).count > 0)
+                {
+                    ChooseBtn(horElimiteBtn);
+                    Singleton<GameStateMgr>.Instance.chooseProp = ChooseProp.HorElimination;
+                }
+                else
+                {
+                    SendMessage("BUY_ITEM", itemModel.GetItem(6));
+                }
+            }
+            else
+            {
+                Toast.Show("It has been used three times.");
+            }
+        });
+
+        // 单个消除（槌子）
+        hammerBtn = mRootGO.transform.Find("Panel daoju/Button hammer").GetComponent<Button>();
+        hammerBtn.onClick.AddListener(() =>
+        {
+            UnitySingleton<AudioManager>.Instance.PlaySound("Sound/click btn");
+            if (selectedBtn == hammerBtn)
+            {
+                CancelUseProp();
+                return;
+            }
+            
+            //如果棋盘无法交换，则无法使用道具
+            var qipanView = ((MainController) this.controller).qipanView;
+            if (!qipanView.enableExchange)
+            {
+                return;
+            }
+
+            if (guanjiaModel.HammerResidualTimes > 0)
+            {
+                if (itemModel.GetItem(7).count > 0)
+                {
+                    ChooseBtn(hammerBtn);
+                    Singleton<GameStateMgr>.Instance.chooseProp = ChooseProp.Hammer;
+                }
+                else
+                {
+                    SendMessage("BUY_ITEM", itemModel.GetItem(7));
+                }
+            }
+            else
+            {
+                Toast.Show("It has been used three times.");
+            }
+        });
+
+        // 超魔道具（魔法棒）
+        magicBtn = mRootGO.transform.Find("Panel daoju/Button magic wand").GetComponent<Button>();
+        magicBtn.onClick.AddListener(() =>
+        {
+            UnitySingleton<AudioManager>.Instance.PlaySound("Sound/click btn");
+            if (selectedBtn == magicBtn)
+            {
+                CancelUseProp();
+                return;
+            }
+            
+            //如果棋盘无法交换，则无法使用道具
+            var qipanView = ((MainController) this.controller).qipanView;
+            if (!qipanView.enableExchange)
+            {
+                return;
+            }
+
+            if (guanjiaModel.MagicResidualTimes > 0)
+            {
+                if (itemModel.GetItem(8).count > 0)
+                {
+                    ChooseBtn(magicBtn);
+                    Singleton<GameStateMgr>.Instance.chooseProp = ChooseProp.Magic;
+                }
+                else
+                {
+                    SendMessage("BUY_ITEM", itemModel.GetItem(8));
+                }
+            }
+            else
+            {
+                Toast.Show("It has been used three times.");
+            }
+        });
+
+        // 重新刷新棋面
+        reflashBtn = mRootGO.transform.Find("Panel daoju/Button exchange").GetComponent<Button>();
+        reflashBtn.onClick.AddListener(() =>
+        {
+            UnitySingleton<AudioManager>.Instance.PlaySound("Sound/click btn");
+            //如果棋盘无法交换，则无法使用道具
+            var qipanView = ((MainController) this.controller).qipanView;
+            if (!qipanView.enableExchange)
+            {
+                return;
+            }
+
+            if (guanjiaModel.ReflashResidualTimes > 0)
+            {
+                if (itemModel.GetItem(9).count > 0)
+                {
+                    SendMessage("REFLASH");
+                    itemModel.UseItem(9);
+                    guanjiaModel.ReflashResidualTimes--;
+                    UpdateView();
+
+                    Singleton<GameStateMgr>.Instance.chooseProp = ChooseProp.None;
+                    UnChooseUI();
+                }
+                else
+                {
+                    SendMessage("BUY_ITEM", itemModel.GetItem(9));
+                }
+            }
+            else
+            {
+                Toast.Show("It has been used three times.");
+            }
+        });
+
+        // 暂停按钮
+        pauseBtn = mRootGO.transform.Find("Button pause").GetComponent<Button>();
+        pauseBtn.onClick.AddListener(() =>
+        {
+            UnitySingleton<AudioManager>.Instance.PlaySound("Sound/click btn");
+            var pauseView = ((MainController) this.controller).pauseView;
+            pauseView.Show();
+        });
+        #endregion
+    }
+
+    // 刷新view
+    protected override void UpdateView()
+    {
+        // Label shows "owned/uses left", e.g. 2 items with 3 uses left reads "2/3".
+        stepBackBtn.transform.Find("Text count").GetComponent<Text>().text =
+            itemModel.GetItem(4).count + "/" + guanjiaModel.StepBackResidualTimes;
+        // 设置提示添加按钮是否显示
+        if (guanjiaModel.StepBackResidualTimes > 0 && itemModel.GetItem(4).count == 0)
+        {
+            stepBackBtn.transform.Find("Image add").gameObject.SetActive(true);
+        }
+        else
+        {
+            stepBackBtn.transform.Find("Image add").gameObject.SetActive(false);
+        }
+
+        verElimiteBtn.transform.Find("Text count").GetComponent<Text>().text =
+            itemModel.GetItem(5).count + "/" + guanjiaModel.VerEliminationResidualTimes;
+        // 设置提示添加按钮是否显示
+        if (guanjiaModel.VerEliminationResidualTimes > 0 && itemModel.GetItem(5).count == 0)
+        {
+            verElimiteBtn.transform.Find("Image add").gameObject.SetActive(true);
+        }
+        else
+        {
+            verElimiteBtn.transform.Find("Image add").gameObject.SetActive(false);
+        }
+
+        horElimiteBtn.transform.Find("Text count").GetComponent<Text>().text =
+            itemModel.GetItem(6).count + "/" + guanjiaModel.HorEliminationResidualTimes;
+        // 设置提示添加按钮是否显示
+        if (guanjiaModel.HorEliminationResidualTimes > 0 && itemModel.GetItem(6).count == 0)
+        {
+            horElimiteBtn.transform.Find("Image add").gameObject.SetActive(true);
+        }
+        else
+        {
+            horElimiteBtn.transform.Find("Image add").gameObject.SetActive(false);
+        }
+
+        hammerBtn.transform.Find("Text count").GetComponent<Text>().text =
+            itemModel.GetItem(7).count + "/" + guanjiaModel.HammerResidualTimes;
+        // 设置提示添加按钮是否显示
+        if (guanjiaModel.HammerResidualTimes > 0 && itemModel.GetItem(7).count == 0)
+        {
+            hammerBtn.transform.Find("Image add").gameObject.SetActive(true);
+        }
+        else
+        {
+            hammerBtn.transform.Find("Image add").gameObject.SetActive(false);
+        }
+
+        magicBtn.transform.Find("Text count").GetComponent<Text>().text =
+            itemModel.GetItem(8).count + "/" + guanjiaModel.MagicResidualTimes;
+        // 设置提示添加按钮是否显示
+        if (guanjiaModel.MagicResidualTimes > 0 && itemModel.GetItem(8).count == 0)
+        {
+            magicBtn.transform.Find("Image add").gameObject.SetActive(true);
+        }
+        else
+        {
+            magicBtn.transform.Find("Image add").gameObject.SetActive(false);
+        }
+
+        reflashBtn.transform.Find("Text count").GetComponent<Text>().text =
+            itemModel.GetItem(9).count + "/" + guanjiaModel.ReflashResidualTimes;
+        // 设置提示添加按钮是否显示
+        if (guanjiaModel.ReflashResidualTimes > 0 && itemModel.GetItem(9).count == 0)
+        {
+            reflashBtn.transform.Find("Image add").gameObject.SetActive(true);
+        }
+        else
+        {
+            reflashBtn.transform.Find("Image add").gameObject.SetActive(false);
+        }
+    }
+
+    /// <summary>
+    /// Only one booster is highlighted at a time; the previous button's material is cleared first.
+    /// </summary>
+    private void ChooseBtn(Button btn)
+    {
+        if (selectedBtn != null)
+        {
+            selectedBtn.GetComponent<Image>().material = null;
+        }
+
+        selectedBtn = btn;
+
+        // Creates a new outline material on every selection; Shader.Find returns null if the
+        // shader is not included in the build.
+        Material mat = new Material(Shader.Find("Custom/outline_better"));
+        mat.SetFloat("_OutlineEnabled", 1);
+        mat.SetFloat("_IsFade", 0);
+        mat.SetFloat("_Scale", 1.1f);
+        mat.SetColor("_OutlineColor", Color.magenta);
+        mat.SetColor("_FlowColor", Color.white);
+        mat.SetFloat("_Frequency", 8);
+        selectedBtn.GetComponent<Image>().material = mat;
+    }
+
+    private void UnChooseUI()
+    {
+        if (selectedBtn != null)
+        {
+            selectedBtn.GetComponent<Image>().material = null;
+            selectedBtn = null;
+        }
+    }
+
+    /// <summary>
+    /// Called by the controller after a column clear: it spends one item and one use this level,
+    /// then refreshes the counts.
+    /// </summary>
+    public void SubOneVerEliminationProp()
+    {
+        Singleton<GameStateMgr>.Instance.chooseProp = ChooseProp.None;
+        itemModel.UseItem(5);
+        UnChooseUI();
+        guanjiaModel.VerEliminationResidualTimes--;
+        UpdateView();
+    }
+
+    public void SubOneHorEliminationProp()
+    {
+        Singleton<GameStateMgr>.Instance.chooseProp = ChooseProp.None;
+        itemModel.UseItem(6);
+        UnChooseUI();
+        guanjiaModel.HorEliminationResidualTimes--;
+        UpdateView();
+    }
+
+    public void SubOneHammerEliminationProp()
+    {
+        Singleton<GameStateMgr>.Instance.chooseProp = ChooseProp.None;
+        itemModel.UseItem(7);
+        UnChooseUI();
+        guanjiaModel.HammerResidualTimes--;
+        UpdateView();
+    }
+
+    public void UseMagicWindProp()
+    {
+        Singleton<GameStateMgr>.Instance.chooseProp = ChooseProp.None;
+        itemModel.UseItem(8);
+        UnChooseUI();
+        guanjiaModel.MagicResidualTimes--;
+        UpdateView();
+    }
+
+    /// <summary>
+    /// Clears the chosen booster without spending anything.
+    /// </summary>
+    public void CancelUseProp()
+    {
+        Singleton<GameStateMgr>.Instance.chooseProp = ChooseProp.None;
+
+        UnChooseUI();
+    }
+}

@@ -1,0 +1,9 @@
+namespace RalsaLio
+{
+    /// <summary>
+    /// Marker subclass with no members of its own.
+    /// </summary>
+    public class UserCustomDefineModel : Model
+    {
+    }
+}
