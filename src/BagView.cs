@@ -1,4 +1,3 @@
-using TableTool;
 using RalsaLio;
 using UnityEngine;
 using UnityEngine.UI;
@@ -132,7 +131,7 @@ public class BagView : View<BagView> {
     {
         //清空所有物品介绍ui
         for (int i = 0; i < itemUIList.Count; i++) {
-            Destroy(itemUIList[i]);
+            GameObject.Destroy(itemUIList[i]);
         }
         itemUIList.Clear();
 
@@ -172,7 +171,7 @@ public class BagView : View<BagView> {
                     // Only one details popup exists; the previous one is destroyed when another
                     // stack is tapped.
                     if (desPanel != null) {
-                        Destroy(desPanel);
+                        GameObject.Destroy(desPanel);
                     }
                     desPanel = UnityEngine.GameObject.Instantiate(ResMgr.Load<GameObject>("Prefabs/backpack/Panel item des"));
                     desPanel.transform.SetParent(mRootGO.transform, false);

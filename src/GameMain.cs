@@ -17,6 +17,11 @@ public class GameMain : MonoBehaviour
         if (isDeletePlayerPrefs)
             PlayerPrefs.DeleteAll();
 
+        // The controllers register their message handlers and read PlayerPrefs, so they come
+        // after the wipe and before House's preload asks for the level-choose scene.
+        new LevelController();
+        new MainController();
+
         // The enum member name is the scene name, so names must match the scenes in the build.
         UnitySingleton<SceneMgr>.Instance.LoadSceneDirect(nextScene.ToString());
     }

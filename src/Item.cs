@@ -1,5 +1,4 @@
 using LitJson;
-using TableTool;
 using RalsaLio;
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using LitJson;
-using TableTool;
 using RalsaLio;
 using UnityEngine;
 using UnityEngine.UI;

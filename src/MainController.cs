@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using RalsaLio;
-using RalsaLio.Utils;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
@@ -132,6 +131,8 @@ public class MainController : Controller
         // 这一块是对编辑器模式的消息监听函数
         if (LevelEditor.EnableEditor)
         {
+            AddMessageHandler("LOAD_EDITOR_TOOL", (objs) => { View<LevelEditor>.AsyncCreate(this, "Prefabs/Game/Panel editor tool").Show(); });
+
             AddMessageHandler("HIDE_QIZI", (objs) => { qipanView.ShowQizi(false); });
 
             AddMessageHandler("SHOW_QIZI", (objs) => { qipanView.ShowQizi(true); });

@@ -1,5 +1,4 @@
 using RalsaLio;
-using RalsaLio.Utils;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;

@@ -72,8 +72,8 @@ public class QipanView : View<QipanView>
 
         // The model offset moves the whole grid origin, so it must be added before any cell or
         // piece position is computed from X and Y.
-        X += guanjiaModel.PosX;
-        Y += guanjiaModel.PosY;
+        X += (float)guanjiaModel.PosX;
+        Y += (float)guanjiaModel.PosY;
 
         // This coroutine has already parsed the layout into data by its first yield, so InitQiziUI
         // on the next line can rely on data.
@@ -863,7 +863,7 @@ public class QipanView : View<QipanView>
     }
     public void ShowQizi(bool isVisible)
     {
-        GameObject.Find("Canvas/GameObject qipan/GameObject digit").SetActive(isVisible);
+        mRootGO.transform.Find("GameObject digit").gameObject.SetActive(isVisible);
     }
 
     //保存数据

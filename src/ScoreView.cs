@@ -50,7 +50,7 @@ public class ScoreView : View<ScoreView>
 		DOVirtual.DelayedCall(delay, () =>
 		{
 			var score = 0;
-			if (qizi.qiziType == QiziType.NULL)
+			if (qizi.qiziType == QiziType.NORMAL)
 				score = 10;
 			else if (qizi.qiziType == QiziType.HOR_LINE || qizi.qiziType == QiziType.VER_LINE)
 				score = 100;

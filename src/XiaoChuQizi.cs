@@ -141,7 +141,7 @@ public class XiaoChuQizi : Qizi
 				EventTriggerType.PointerClick,
 				d =>
 				{
-					if (Singleton<GameStateMgr>.Instance.chooseProp != ChooseProp.Null)
+					if (Singleton<GameStateMgr>.Instance.chooseProp != ChooseProp.None)
 						if (Singleton<GameStateMgr>.Instance.chooseProp == ChooseProp.VerElimination)
 							Singleton<MessageManager>.Instance.SendMessage("VER_ELIMINATION", this);
 						else if (Singleton<GameStateMgr>.Instance.chooseProp == ChooseProp.HorElimination)

@@ -1,0 +1,13 @@
+namespace RalsaLio
+{
+    /// <summary>
+    /// Where a resource is loaded from. The name is also the prefix of ResourceManager's cache key.
+    /// </summary>
+    public enum ResourceLocation
+    {
+        Resources,
+        StreamingAssets,
+        SDCard,
+        Web
+    }
+}
