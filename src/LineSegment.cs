@@ -57,9 +57,9 @@ public class LineSegment
         {
             //两线段相交
             float t2 = (ba_p.x * ba_ab.z - ba_p.z * ba_ab.x - ls_p.x * ba_ab.z + ls_p.z * ba_ab.x) / xMultiplyz;
-            // Dividing by ba_ab.x fails when this segment runs along z: x is 0, so t1 becomes NaN
-            // or infinity and the test returns false.
-            float t1 = (ls_p.x + t2 * ls_ab.x - ba_p.x) / ba_ab.x;
+            // The parameter along this segment is taken on whichever of x and z it spans more, so a
+            // segment along z does not divide by zero.
+            float t1 = Mathf.Abs(ba_ab.x) >= Mathf.Abs(ba_ab.z) ? (ls_p.x + t2 * ls_ab.x - ba_p.x) / ba_ab.x : (ls_p.z + t2 * ls_ab.z - ba_p.z) / ba_ab.z;
             Debug.Log("t1: " + t1 + " t2:" + t2);
             // t1 and t2 are parameters along each segment; both within [0,1] means the crossing
             // lies on both, endpoints included.

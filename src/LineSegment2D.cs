@@ -51,13 +51,35 @@ public class LineSegment2D
             return Mathf.Atan2(vec.y, vec.x) * Mathf.Rad2Deg;
         }
     }
+    /// <summary>
+    /// As LineSegment.IsIntersect, in the XY plane: the other segment's z is ignored.
+    /// </summary>
     public bool IsIntersect(LineSegment lineSegment)
     {
+        Vector2 ls_p = lineSegment.point1;
+        Vector2 ls_ab = lineSegment.vec;
+        // 2D cross product in XY; zero means parallel or collinear, which counts as no intersection.
+        float xMultiplyy = ls_ab.x * vec.y - ls_ab.y * vec.x;
+        if (xMultiplyy != 0)
+        {
+            float t2 = (point1.x * vec.y - point1.y * vec.x - ls_p.x * vec.y + ls_p.y * vec.x) / xMultiplyy;
+            float t1 = Mathf.Abs(vec.x) >= Mathf.Abs(vec.y) ? (ls_p.x + t2 * ls_ab.x - point1.x) / vec.x : (ls_p.y + t2 * ls_ab.y - point1.y) / vec.y;
+            if (t1 >= 0 && t1 <= 1 && t2 >= 0 && t2 <= 1)
+            {
+                return true;
+            }
+        }
         return false;
     }
 
     public bool IsAngleLessThan(LineSegment lineSegment, float minAngle)
     {
+        // As in LineSegment: true when the directions in XY are nearly opposite.
+        float angle = Vector3.Angle(vec, (Vector2)lineSegment.vec);
+        if (180 - angle < minAngle)
+        {
+            return true;
+        }
         return false;
     }
 

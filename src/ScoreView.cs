@@ -35,13 +35,13 @@ public class ScoreView : View<ScoreView>
 		// Scales the piece's base score by how it was cleared; for example, a bomb clearing a line
 		// piece gives 100 × 2 = 200.
 		float coefficient = 1f;
-		if (eliminationInfo.eliminationType == EliminationType.HOR_LINE || 
-		    (eliminationInfo.eliminationType == EliminationType.VER_LINE && !eliminationInfo.bHorVer))
+		if ((eliminationInfo.eliminationType == EliminationType.HOR_LINE || 
+		    eliminationInfo.eliminationType == EliminationType.VER_LINE) && !eliminationInfo.bHorVer)
 		    coefficient = 1.5f;
 		else if (eliminationInfo.eliminationType == EliminationType.BOOM)
 		    coefficient = 2f;
-		else if (eliminationInfo.eliminationType == EliminationType.HOR_LINE ||
-		         (eliminationInfo.eliminationType == EliminationType.VER_LINE && eliminationInfo.bHorVer))
+		else if ((eliminationInfo.eliminationType == EliminationType.HOR_LINE ||
+		         eliminationInfo.eliminationType == EliminationType.VER_LINE) && eliminationInfo.bHorVer)
 			coefficient = 3f;
 		else if (eliminationInfo.eliminationType == EliminationType.LINE_BOOM)
 			coefficient = 3.5f;

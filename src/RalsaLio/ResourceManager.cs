@@ -44,9 +44,9 @@ namespace RalsaLio
                 cb(temp);
                 return;
             }
-            // A miss only caches the wrap; this method does not start LoadAsyn on it, so the
-            // caller must drive that coroutine.
+            // A miss caches the wrap and starts its load; the callback comes when it is done.
             AddToCache(wrap);
+            UnitySingleton<CoroutineInstance>.Instance.StartMyCoroutine(wrap.LoadAsyn());
         }
 
         /// <summary>
