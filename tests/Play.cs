@@ -105,6 +105,37 @@ public static class Play
 
     public static T Model<T>() where T : RalsaLio.Model { return (T)RalsaLio.Model.GetModel(typeof(T)); }
 
+    /// <summary>The game scene's controller, found through a handler it registered.</summary>
+    public static MainController Game()
+    {
+        return (MainController)Singleton<MessageManager>.Instance.mDictionary["GO_ON_GAME"][0].Target;
+    }
+
+    /// <summary>Enters a level as its level button does, and waits until the board takes swaps.</summary>
+    public static QipanView EnterLevel(int level)
+    {
+        LevelModel.CurrentLevel = level;
+        Singleton<MessageManager>.Instance.SendMessage("ENTER_PLAY_SCENE", level);
+        EngineHost.Wait(6);
+        return Game().qipanView;
+    }
+
+    /// <summary>Names the piece's object after its cell, "piece R C", and gives its path.</summary>
+    public static string Piece(XiaoChuQizi qizi)
+    {
+        qizi.UI.name = "piece " + qizi.Row + " " + qizi.Column;
+        return "Canvas/GameObject qipan(Clone)/GameObject digit/" + qizi.UI.name;
+    }
+
+    public static XiaoChuQizi At(int row, int column) { return (XiaoChuQizi)Game().qipanView.qiziArr[row][column]; }
+
+    /// <summary>Swaps two neighbours as a player does: begin-drag on the first, pointer-down on the second.</summary>
+    public static void Swap(XiaoChuQizi from, XiaoChuQizi to)
+    {
+        Event(Piece(from), EventTriggerType.BeginDrag, (to.Column - from.Column) * 120, (from.Row - to.Row) * 120);
+        Event(Piece(to), EventTriggerType.PointerDown);
+    }
+
     public const string Level = "Canvas/GameObject_Level(Clone)/Panel/Button_Item ";
     public const string Main = "Canvas/Panel Main(Clone)/";
 }
