@@ -239,34 +239,41 @@ namespace DG.Tweening
     {
         public static Tweener DOMove(this Transform target, Vector3 endValue, float duration)
         {
-            return TweenRunner.Add(new MoveTween(target, endValue, duration, false));
+            return TweenRunner.Add(new ValueTween(target, () => target.position, v => target.position = v, endValue, duration));
         }
 
         // snapping (rounding to whole units) is accepted but not applied.
         public static Tweener DOLocalMove(this Transform target, Vector3 endValue, float duration, bool snapping = false)
         {
-            return TweenRunner.Add(new MoveTween(target, endValue, duration, true));
+            return TweenRunner.Add(new ValueTween(target, () => target.localPosition, v => target.localPosition = v, endValue, duration));
         }
 
+        // Only y changes: x and z are read fresh, so other moves on them are kept.
         public static Tweener DOLocalMoveY(this Transform target, float endValue, float duration)
         {
-            return TweenRunner.Add(new LocalMoveYTween(target, endValue, duration));
+            return TweenRunner.Add(new ValueTween(target, () => new Vector3(0, target.localPosition.y, 0),
+                v => target.localPosition = new Vector3(target.localPosition.x, v.y, target.localPosition.z), new Vector3(0, endValue, 0), duration));
         }
 
         public static Tweener DOScale(this Transform target, Vector3 endValue, float duration)
         {
-            return TweenRunner.Add(new ScaleTween(target, endValue, duration));
+            return TweenRunner.Add(new ValueTween(target, () => target.localScale, v => target.localScale = v, endValue, duration));
         }
 
         public static Tweener DOScale(this Transform target, float endValue, float duration)
         {
-            return TweenRunner.Add(new ScaleTween(target, new Vector3(endValue, endValue, endValue), duration));
+            return DOScale(target, new Vector3(endValue, endValue, endValue), duration);
         }
 
-        // Fades material.color.a; materials are never destroyed, so this tween always runs to its end.
+        // Fades material.color.a (carried in x); materials are never destroyed, so this tween always runs to its end.
         public static Tweener DOFade(this Material target, float endValue, float duration)
         {
-            return TweenRunner.Add(new FadeTween(target, endValue, duration));
+            return TweenRunner.Add(new ValueTween(target, () => new Vector3(target.color.a, 0, 0), v =>
+            {
+                Color c = target.color;
+                c.a = v.x;
+                target.color = c;
+            }, new Vector3(endValue, 0, 0), duration));
         }
     }
 
@@ -283,63 +290,20 @@ namespace DG.Tweening
         }
     }
 
-    internal class MoveTween : Tweener
+    // Drives one value of its target from the value it has at the first update to the end value.
+    internal class ValueTween : Tweener
     {
-        private Transform target;
+        private readonly Object target;
+        private readonly System.Func<Vector3> get;
+        private readonly System.Action<Vector3> set;
+        private readonly Vector3 end;
         private Vector3 start;
-        private Vector3 end;
-        private bool local;
 
-        internal MoveTween(Transform target, Vector3 end, float duration, bool local)
+        internal ValueTween(Object target, System.Func<Vector3> get, System.Action<Vector3> set, Vector3 end, float duration)
         {
             this.target = target;
-            this.end = end;
-            this.duration = duration;
-            this.local = local;
-        }
-
-        internal override bool TargetGone()
-        {
-            return target == null;
-        }
-
-        internal override void Begin()
-        {
-            start = local ? target.localPosition : target.position;
-        }
-
-        internal override void Apply(float easedT)
-        {
-            Set(start + (end - start) * easedT);
-        }
-
-        internal override void ApplyEnd()
-        {
-            Set(end);
-        }
-
-        private void Set(Vector3 value)
-        {
-            if (local)
-            {
-                target.localPosition = value;
-            }
-            else
-            {
-                target.position = value;
-            }
-        }
-    }
-
-    internal class LocalMoveYTween : Tweener
-    {
-        private Transform target;
-        private float start;
-        private float end;
-
-        internal LocalMoveYTween(Transform target, float end, float duration)
-        {
-            this.target = target;
+            this.get = get;
+            this.set = set;
             this.end = end;
             this.duration = duration;
         }
@@ -351,94 +315,17 @@ namespace DG.Tweening
 
         internal override void Begin()
         {
-            start = target.localPosition.y;
+            start = get();
         }
 
         internal override void Apply(float easedT)
         {
-            SetY(start + (end - start) * easedT);
+            set(start + (end - start) * easedT);
         }
 
         internal override void ApplyEnd()
         {
-            SetY(end);
-        }
-
-        // Only y changes: x and z are read fresh, so other moves on them are kept.
-        private void SetY(float y)
-        {
-            Vector3 p = target.localPosition;
-            target.localPosition = new Vector3(p.x, y, p.z);
-        }
-    }
-
-    internal class ScaleTween : Tweener
-    {
-        private Transform target;
-        private Vector3 start;
-        private Vector3 end;
-
-        internal ScaleTween(Transform target, Vector3 end, float duration)
-        {
-            this.target = target;
-            this.end = end;
-            this.duration = duration;
-        }
-
-        internal override bool TargetGone()
-        {
-            return target == null;
-        }
-
-        internal override void Begin()
-        {
-            start = target.localScale;
-        }
-
-        internal override void Apply(float easedT)
-        {
-            target.localScale = start + (end - start) * easedT;
-        }
-
-        internal override void ApplyEnd()
-        {
-            target.localScale = end;
-        }
-    }
-
-    internal class FadeTween : Tweener
-    {
-        private Material target;
-        private float start;
-        private float end;
-
-        internal FadeTween(Material target, float end, float duration)
-        {
-            this.target = target;
-            this.end = end;
-            this.duration = duration;
-        }
-
-        internal override void Begin()
-        {
-            start = target.color.a;
-        }
-
-        internal override void Apply(float easedT)
-        {
-            SetAlpha(start + (end - start) * easedT);
-        }
-
-        internal override void ApplyEnd()
-        {
-            SetAlpha(end);
-        }
-
-        private void SetAlpha(float a)
-        {
-            Color c = target.color;
-            c.a = a;
-            target.color = c;
+            set(end);
         }
     }
 
