@@ -80,7 +80,8 @@ public class QipanView : View<QipanView>
         CoroutineInstance.Instance.StartCoroutine(InitQipanUI());
         InitQiziUI();
 
-        if (guanjiaModel.HasIceBlock)
+        // The editor's B key places ice on any level, so it needs the ice grid too.
+        if (guanjiaModel.HasIceBlock || LevelEditor.EnableEditor)
             InitIceBlockUI();
 
         // In editor mode the board is squashed vertically to 64% and moved so its local y ends up

@@ -20,6 +20,8 @@ public class ResMgr : UnitySingleton<ResMgr> {
         // Progress is reported as (sum of per-resource progress) / count. For example, with 4
         // resources where two are done and two are at 0.5, the callback gets 3 / 4 = 0.75.
         progressSize = resources.Length;
+        // Only this call's resources count toward its progress.
+        progressDic.Clear();
         if (resources.Length > 0) {
             for (int i = 0; i < resources.Length; i++) {
                 StartCoroutine(PreLoad(resources[i], callback));

@@ -38,7 +38,7 @@ public class UIMgr : UnitySingleton<UIMgr> {
     }
 
     public void ShowDialog(string text, System.Action yesCallback, System.Action cancelCallback) {
-        Text txt = dialog.GetComponentInChildren<Text>();
+        Text txt = dialog.GetComponentInChildren<Text>(true);
         
         txt.text = text;
         dialog.SetActive(true);
