@@ -87,7 +87,10 @@ namespace UnityEngine
             return Engine.roots.ConvertAll(go => go.transform).ToArray();
         }
 
-        /// <summary>Clicks a Button or Toggle as a pointer would; false when it is missing, inactive or not interactable.</summary>
+        /// <summary>
+        /// Clicks a Button or Toggle as a pointer would: the mouse button goes down over it in the next frame
+        /// and up in the one after. False when it is missing, inactive or not interactable.
+        /// </summary>
         public static bool Click(string path)
         {
             GameObject go = Find(path);
@@ -95,6 +98,7 @@ namespace UnityEngine
             {
                 return false;
             }
+            Input.PressMouse(0, go.transform.position);
             foreach (Component c in go.components.ToArray())
             {
                 Selectable s = c as Selectable;
@@ -144,18 +148,6 @@ namespace UnityEngine
         public static void PressKey(KeyCode key)
         {
             Input.PressKey(key);
-        }
-
-        /// <summary>Presses the mouse button over the object at the path during the next frame; it comes up in the frame after.</summary>
-        public static bool PressMouse(string path)
-        {
-            GameObject go = Find(path);
-            if (go == null)
-            {
-                return false;
-            }
-            Input.PressMouse(0, go.transform.position);
-            return true;
         }
 
         /// <summary>The hierarchy of the scene, or below the path: name, active, local position and widget state.</summary>
