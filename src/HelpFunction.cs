@@ -6,7 +6,7 @@ public class HelpFunction : Singleton<HelpFunction>
 {
     /// <summary>
     /// Builds a UI image of the item under parent, named after the item and at the texture's
-    /// native size. With a missing texture the image is left without a sprite.
+    /// native size.
     /// </summary>
     public GameObject CreateUIByItem(Transform parent, Item item)
     {
@@ -14,11 +14,8 @@ public class HelpFunction : Singleton<HelpFunction>
         go.transform.SetParent(parent, false);
         Image image = go.AddComponent<Image>();
         Texture2D tex = Resources.Load<Texture2D>(item.imagePath);
-        if (tex != null)
-        {
-            image.sprite = Sprite.Create(tex, new Rect(0, 0, tex.width, tex.height), Vector2.one / 2);
-            image.SetNativeSize();
-        }
+        image.sprite = Sprite.Create(tex, new Rect(0, 0, tex.width, tex.height), Vector2.one / 2);
+        image.SetNativeSize();
         return go;
     }
 }

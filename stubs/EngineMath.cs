@@ -34,7 +34,6 @@ namespace UnityEngine
         public static Vector2 operator /(Vector2 a, float d) { return new Vector2(a.x / d, a.y / d); }
         public static implicit operator Vector3(Vector2 v) { return new Vector3(v.x, v.y, 0); }
         public static implicit operator Vector2(Vector3 v) { return new Vector2(v.x, v.y); }
-        public override string ToString() { return string.Format("({0:F1}, {1:F1})", x, y); }
     }
 
     public struct Vector3
@@ -96,7 +95,6 @@ namespace UnityEngine
         public static bool operator !=(Vector3 a, Vector3 b) { return !(a == b); }
         public override bool Equals(object other) { return other is Vector3 && this == (Vector3)other; }
         public override int GetHashCode() { return x.GetHashCode() ^ y.GetHashCode() << 2 ^ z.GetHashCode() >> 2; }
-        public override string ToString() { return string.Format("({0:F1}, {1:F1}, {2:F1})", x, y, z); }
     }
 
     /// <summary>Rotation kept as a unit quaternion; Euler angles in Unity's order (z, then x, then y).</summary>
@@ -187,7 +185,6 @@ namespace UnityEngine
         public static Color white { get { return new Color(1, 1, 1, 1); } }
         public static Color yellow { get { return new Color(1, 0.92156863f, 0.015686275f, 1); } }
         public static Color magenta { get { return new Color(1, 0, 1, 1); } }
-        public override string ToString() { return string.Format("RGBA({0:F3}, {1:F3}, {2:F3}, {3:F3})", r, g, b, a); }
     }
 
     public struct Rect
@@ -246,7 +243,6 @@ namespace UnityEngine
 
         /// <summary>Every frame lasts 1/30 s of simulated time.</summary>
         public static float deltaTime { get { return 1f / 30; } }
-        public static float time { get { return now; } }
         public static float realtimeSinceStartup { get { return now; } }
         internal static void Advance() { now += deltaTime; }
     }
@@ -254,6 +250,5 @@ namespace UnityEngine
     public static class Screen
     {
         public static int width { get { return 1920; } }
-        public static int height { get { return 1080; } }
     }
 }

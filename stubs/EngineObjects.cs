@@ -360,7 +360,6 @@ namespace UnityEngine
         public Transform transform { get { return owner.transform; } }
         public new string name { get { return owner.name; } set { owner.name = value; } }
         public T GetComponent<T>() where T : Component { return owner.GetComponent<T>(); }
-        public T GetComponentInChildren<T>() where T : Component { return owner.GetComponentInChildren<T>(); }
         public T[] GetComponentsInChildren<T>() where T : Component { return owner.GetComponentsInChildren<T>(); }
 
         /// <summary>Called once right after AddComponent attached this component.</summary>
