@@ -16,13 +16,13 @@ using Xunit;
 /// </summary>
 public static class Play
 {
-    public static void Start(Action beforeStart = null)
+    public static void Start(Action beforeStart = null, float seconds = 3)
     {
-        Restart(Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N")), beforeStart);
+        Restart(Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N")), beforeStart, seconds);
     }
 
     /// <summary>Starts again on the same PlayerPrefs folder, as after quitting the game.</summary>
-    public static void Restart(string persistentDataPath = null, Action beforeStart = null)
+    public static void Restart(string persistentDataPath = null, Action beforeStart = null, float seconds = 3)
     {
         persistentDataPath = persistentDataPath ?? EngineHost.PersistentDataPath;
         ResetStatics();
@@ -30,7 +30,7 @@ public static class Play
         Scenes.Register();
         beforeStart?.Invoke();
         EngineHost.Start("Main");
-        EngineHost.Wait(3);
+        EngineHost.Wait(seconds);
     }
 
     /// <summary>Every static of the game and the stand-ins, with the value it had before any test ran.</summary>
