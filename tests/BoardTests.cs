@@ -110,8 +110,11 @@ public class BoardTests
     [Fact]
     public void SwappedSpecialPairsClearWhatTheirRulesSay()
     {
-        Endless(Enter(1));
-        List<XiaoChuQizi> old = Pair(QiziType.HOR_LINE, QiziType.VER_LINE);
+        GuanjiaModel g = Enter(1);
+        Endless(g);
+        List<XiaoChuQizi> old = Pair(QiziType.HOR_LINE, QiziType.VER_LINE, 3.2f);
+        Assert.Equal(14 * 30 + 2 * 300, g.CurrentScore);
+        EngineHost.Wait(7);
         Assert.All(old.Where((q, i) => i / 10 == 3 || i % 10 == 4), q => Assert.True(Gone(q)));
         Assert.All(Cells(), q => Assert.False(Gone(q)));
         Assert.All(Enumerable.Range(0, 7), r => Assert.DoesNotContain(Play.At(r, 4), old));
