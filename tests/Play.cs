@@ -12,7 +12,8 @@ using Xunit;
 
 /// <summary>
 /// Starts the game from the scene "Main" as the host does, in-process, with its own PlayerPrefs
-/// folder, after putting every static of the game and the stand-ins back to its first value.
+/// folder and a fixed random seed, after putting every static of the game and the stand-ins back to
+/// its first value.
 /// </summary>
 public static class Play
 {
@@ -28,6 +29,7 @@ public static class Play
         ResetStatics();
         EngineHost.PersistentDataPath = persistentDataPath;
         Scenes.Register();
+        UnityEngine.Random.InitState(1);
         beforeStart?.Invoke();
         EngineHost.Start("Main");
         EngineHost.Wait(seconds);
