@@ -55,10 +55,6 @@ public class RewardVideo
     private float loadLeft;
     private bool showing;
     private float showLeft;
-    // Numbers the loads and shows started, so that a new one is told apart from the one it replaced.
-    private int runs;
-    private int loadRun;
-    private int showRun;
     private RewardVideoRunner runner;
 
     public bool IsLoaded()
@@ -76,7 +72,6 @@ public class RewardVideo
         }
         loading = true;
         loadLeft = LoadTime;
-        loadRun = ++runs;
         EnsureRunner();
     }
 
@@ -92,7 +87,6 @@ public class RewardVideo
         loaded = false;
         showing = true;
         showLeft = ShowTime;
-        showRun = ++runs;
         EnsureRunner();
     }
 
@@ -124,9 +118,8 @@ public class RewardVideo
     // counts this frame, so one started from a callback below gets its full time.
     internal void Tick(float dt)
     {
-        int load = loading ? loadRun : 0;
-        int show = showing ? showRun : 0;
-        if (load != 0 && loading && loadRun == load)
+        bool wasShowing = showing;
+        if (loading)
         {
             loadLeft -= dt;
             if (loadLeft <= Epsilon)
@@ -145,7 +138,7 @@ public class RewardVideo
                 }
             }
         }
-        if (show != 0 && showing && showRun == show)
+        if (wasShowing && showing)
         {
             showLeft -= dt;
             if (showLeft <= Epsilon)
