@@ -309,9 +309,28 @@ public class ToolTests
     public void SegmentsIntersectAngleAndDistance()
     {
         LineSegment d = Xz(0, 0, 2, 2), along = Xz(1, -1, 1, 1), x = Xy(0, 0, 10, 0);
-        Assert.Equal("True True True False False True False True False False", S(d.IsIntersect(Xz(0, 2, 2, 0, 5)), along.IsIntersect(Xz(0, 0, 2, 0)), Xz(0, 0, 2, 0).IsIntersect(along), along.IsIntersect(Xz(0, 2, 2, 2)), d.IsIntersect(Xz(1, 0, 3, 2)), d.IsAngleLessThan(Xz(0, 0, -1, -0.9f), 10), d.IsAngleLessThan(Xz(0, 0, 0, 1), 10), x.IsDistanceThan(new Vector3(5, 1, 9), 2), x.IsDistanceThan(new Vector3(5, 3, 0), 2), x.IsDistanceThan(new Vector3(12, 1, 0), 2)));
+        Assert.True(d.IsIntersect(Xz(0, 2, 2, 0, 5)));
+        Assert.True(along.IsIntersect(Xz(0, 0, 2, 0)));
+        Assert.True(Xz(0, 0, 2, 0).IsIntersect(along));
+        Assert.False(along.IsIntersect(Xz(0, 2, 2, 2)));
+        Assert.False(d.IsIntersect(Xz(1, 0, 3, 2)));
+        Assert.True(d.IsAngleLessThan(Xz(0, 0, -1, -0.9f), 10));
+        Assert.False(d.IsAngleLessThan(Xz(0, 0, 0, 1), 10));
+        Assert.True(x.IsDistanceThan(new Vector3(5, 1, 9), 2));
+        Assert.False(x.IsDistanceThan(new Vector3(5, 3, 0), 2));
+        Assert.False(x.IsDistanceThan(new Vector3(12, 1, 0), 2));
 
         LineSegment2D s = P(0, 0, 2, 2), up = P(1, -1, 1, 1), h = P(0, 0, 10, 0);
-        Assert.Equal("True True False False 90 True False True False False 3", S(s.IsIntersect(Xy(0, 2, 2, 0, 5)), up.IsIntersect(Xy(0, 0, 2, 0)), up.IsIntersect(Xy(0, 2, 2, 2)), s.IsIntersect(Xy(1, 0, 3, 2)), up.Angle, up.IsAngleLessThan(Xy(0, 0, 0.05f, -1), 10), up.IsAngleLessThan(Xy(0, 2, 2, 0), 10), h.IsDistanceThan(new Vector2(5, 1), 2), h.IsDistanceThan(new Vector2(5, 3), 2), h.IsDistanceThan(new Vector2(12, 1), 2), h.Distance(new Vector2(20, -3))));
+        Assert.True(s.IsIntersect(Xy(0, 2, 2, 0, 5)));
+        Assert.True(up.IsIntersect(Xy(0, 0, 2, 0)));
+        Assert.False(up.IsIntersect(Xy(0, 2, 2, 2)));
+        Assert.False(s.IsIntersect(Xy(1, 0, 3, 2)));
+        Assert.Equal(90, up.Angle);
+        Assert.True(up.IsAngleLessThan(Xy(0, 0, 0.05f, -1), 10));
+        Assert.False(up.IsAngleLessThan(Xy(0, 2, 2, 0), 10));
+        Assert.True(h.IsDistanceThan(new Vector2(5, 1), 2));
+        Assert.False(h.IsDistanceThan(new Vector2(5, 3), 2));
+        Assert.False(h.IsDistanceThan(new Vector2(12, 1), 2));
+        Assert.Equal(3, h.Distance(new Vector2(20, -3)));
     }
 }
