@@ -6,11 +6,14 @@ using UnityEngine.EventSystems;
 /// <summary>
 /// Console player: starts the game from the scene "Main" and runs the commands read on stdin, one a
 /// line, each echoed: wait SECONDS, tree [PATH], click PATH, event PATH TYPE [DX DY], key KEYCODE.
+/// With --editor the level editor is on.
 /// </summary>
 public static class Program
 {
-    public static void Main()
+    public static void Main(string[] args)
     {
+        // The level editor's switch, off unless the host is started with --editor.
+        LevelEditor.EnableEditor = Array.IndexOf(args, "--editor") >= 0;
         Scenes.Register();
         EngineHost.Start("Main");
         string line;
