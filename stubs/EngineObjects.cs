@@ -398,11 +398,7 @@ namespace UnityEngine
         private Vector3 scale = Vector3.one;
         private Rotation localRot = Rotation.identity;
 
-        public Transform parent
-        {
-            get { return parentTransform; }
-            set { SetParent(value); }
-        }
+        public Transform parent { get { return parentTransform; } }
 
         public Transform root
         {
