@@ -31,9 +31,7 @@ public class AudioManager : UnitySingleton<AudioManager>
     {
         if (!isTurnOnSound)
             return;
-        AudioClip clip = Resources.Load<AudioClip>(path);
-        if (clip != null)
-            soundSource.PlayOneShot(clip);
+        soundSource.PlayOneShot(Resources.Load<AudioClip>(path));
     }
 
     /// <summary>

@@ -15,8 +15,6 @@ public class MoveTo : MonoBehaviour
 
     void Update()
     {
-        if (target == null)
-            return;
         if (!isStarted)
         {
             startPosition = transform.position;

@@ -11,7 +11,6 @@ public class SequenceDefine
     private List<ActionDefine> actions = new List<ActionDefine>();
     private HashSet<ActionDefine> startedActions = new HashSet<ActionDefine>();
     private HashSet<ActionDefine> finishedActions = new HashSet<ActionDefine>();
-    private bool isExcuting;
     private Action onFinished;
 
     /// <summary>
@@ -28,13 +27,10 @@ public class SequenceDefine
     }
 
     /// <summary>
-    /// Starts every action without pending dependencies. Calling it again does nothing.
+    /// Starts every action without pending dependencies.
     /// </summary>
     public void Excute()
     {
-        if (isExcuting)
-            return;
-        isExcuting = true;
         StartReadyActions();
     }
 

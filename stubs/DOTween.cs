@@ -111,27 +111,6 @@ namespace DG.Tweening
             return true;
         }
 
-        // Jumps to the end and fires the callbacks, as DOTween's Complete does.
-        internal void Complete()
-        {
-            killed = true;
-            if (TargetGone())
-            {
-                return;
-            }
-            if (!started)
-            {
-                started = true;
-                Begin();
-            }
-            ApplyEnd();
-            LoopEnded();
-            if (onComplete != null)
-            {
-                onComplete();
-            }
-        }
-
         private static float Evaluate(Ease ease, float t)
         {
             switch (ease)
@@ -219,18 +198,9 @@ namespace DG.Tweening
     {
         public static void KillAll(bool complete = false)
         {
-            var all = TweenRunner.TakeAll();
-            foreach (var tween in all)
+            foreach (var tween in TweenRunner.TakeAll())
             {
                 tween.killed = true;
-            }
-            if (!complete)
-            {
-                return;
-            }
-            foreach (var tween in all)
-            {
-                tween.Complete();
             }
         }
     }
