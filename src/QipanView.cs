@@ -705,7 +705,7 @@ public class QipanView : View<QipanView>
         // the normal pieces run out.
         for (int i = 0; i < guanjiaModel.Moves; i++)
         {
-            var qizi = normalQiziList[UnityEngine.Random.Range(0, normalQiziList.Count - 1)];
+            var qizi = normalQiziList[UnityEngine.Random.Range(0, normalQiziList.Count)];
             normalQiziList.Remove(qizi);
             xiaochuList.Add(qizi);
             if (normalQiziList.Count == 0)

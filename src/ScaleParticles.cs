@@ -39,15 +39,13 @@ public class ScaleParticles : MonoBehaviour {
         ParticleSystem[] pss = gameObject.GetComponentsInChildren<ParticleSystem>();
         foreach (ParticleSystem ps in pss)
         {
-            // The factor is the length of the scale vector. For example, ScaleSize 1 gives about
-            // 1.732 and ScaleSize 2 gives about 3.464.
-            ps.startSize = initialSizes[index++] * gameObject.transform.localScale.magnitude;   //修改大小
+            ps.startSize = initialSizes[index++] * ScaleSize;   //修改大小
 
             ParticleSystemRenderer psr = ps.GetComponent<ParticleSystemRenderer>();
             if (psr)
             {
-                psr.lengthScale = initialSizes[index++] * gameObject.transform.localScale.magnitude;
-                psr.velocityScale = initialSizes[index++] * gameObject.transform.localScale.magnitude;
+                psr.lengthScale = initialSizes[index++] * ScaleSize;
+                psr.velocityScale = initialSizes[index++] * ScaleSize;
             }
         }
     }

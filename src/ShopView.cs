@@ -169,8 +169,6 @@ public class ShopView : View<ShopView>
         buyCount = 1;
         itemName.text = item.name;
         itemDes.text = item.describe;
-        textCount.text = "1";
-        coinCount.text = string.Empty + item.buyPrice;
-        coinCount.color = Color.yellow;
+        RefreshView();
     }
 }

@@ -329,4 +329,17 @@ public class RuleTests
         Assert.False(fail.activeSelf);
         Assert.True(Play.Find("Canvas/Panel Pass Level(Clone)").activeSelf);
     }
+
+    [Fact]
+    public void ThePassBonusDrawsFromEveryNormalPiece()
+    {
+        NewGame();
+        Board();
+        Play.Game().guanjiaModel.Moves = 69;
+        List<XiaoChuQizi> picked = null;
+        Singleton<MessageManager>.Instance.AddMessageHandler("PASS_LEVEL_FASHE_QIZI", objs => picked = (List<XiaoChuQizi>)objs[0]);
+        Play.Game().qipanView.OnEliminationAfterPassLevel_MsgBind();
+        Assert.Equal(69, picked.Count);
+        Assert.Contains(At(6, 9), picked);
+    }
 }

@@ -119,7 +119,8 @@ public class ScreenTests
         Assert.Equal(Color.yellow, price.color);
         Play.Click(Shop + "Button_Add");
         Assert.Equal("3 120", Play.Text(Shop + "Text_Buy_Count") + " " + price.text);
-        Assert.Equal(new Color(0.49803922f, 0.019607844f, 0.007843138f), price.color);
+        Color darkRed = new Color(0.49803922f, 0.019607844f, 0.007843138f);
+        Assert.Equal(darkRed, price.color);
         Play.Click(Shop + "Button_Buy");
         Assert.Equal("You not have enough coin!", Toast());
         Assert.Equal(100, Play.Model<UserModel>().CoinCount);
@@ -134,6 +135,7 @@ public class ScreenTests
         Assert.Equal("0 0", Play.Text(Shop + "Text_Buy_Count") + " " + price.text);
         Assert.Equal(20, Play.Model<UserModel>().CoinCount);
         Play.Click(Shop + "Panel/Panel item 2/Button_Item(Clone)#2");
+        Assert.Equal(darkRed, price.color);
         for (int i = 0; i < 100; i++)
         {
             Play.Click(Shop + "Button_Add");

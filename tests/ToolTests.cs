@@ -143,7 +143,7 @@ public class ToolTests
         pb.startSize = 4;
         fx.AddComponent<ScaleParticles>().ScaleSize = 2;
         F();
-        Assert.Equal("3.46 6.93 10.39 13.86", string.Format("{0:0.##} {1:0.##} {2:0.##} {3:0.##}", pa.startSize, psr.lengthScale, psr.velocityScale, pb.startSize));
+        Assert.Equal("2 4 6 8", string.Format("{0:0.##} {1:0.##} {2:0.##} {3:0.##}", pa.startSize, psr.lengthScale, psr.velocityScale, pb.startSize));
 
         var mesh = new Mesh();
         mesh.AddBlendShapeFrame("smile", 100, null, null, null);
