@@ -52,6 +52,7 @@ public class LevelController : Controller
         });
         AddMessageHandler("ENTER_PLAY_SCENE", (objs) =>
         {
+            userModel.CurrentEnergy -= 5;
         });
     }
 

@@ -56,6 +56,7 @@ public class ScreenTests
         Play.Click(Play.Level + "1");
         EngineHost.Wait(6);
         Assert.Equal("Game", EngineHost.ActiveScene);
+        Assert.Equal(0, PlayerPrefs.GetInt("energy"));
         Assert.Equal(2, Play.Game().guanjiaModel.Level);
         Assert.Equal(70, Play.Find("Canvas/GameObject qipan(Clone)/GameObject digit").transform.childCount);
         Assert.Equal("Level 2", Play.Text("Canvas/Panel Task(Clone)/Text level"));
@@ -74,11 +75,12 @@ public class ScreenTests
     [Fact]
     public void PauseClosesRestartsWithEnergyCheckExitsAndSwitchesAudio()
     {
-        Play.Start(() => Prefs("energy", 4));
+        Play.Start(() => Prefs("energy", 7));
         Play.EnterLevel(1);
         Play.Click("Canvas/Panel main(Clone)/Button pause");
         Play.Click(Pause + "/Button restart");
         Assert.True(!On(Pause) && On(Fill));
+        Assert.Equal("2/30", Play.Text(Fill + "/Text energy count"));
         Play.Start();
         Play.EnterLevel(1);
         GameObject board = Play.Find("Canvas/GameObject qipan(Clone)");
@@ -101,7 +103,7 @@ public class ScreenTests
         Play.Click("Canvas/Panel main(Clone)/Button pause");
         Play.Click(Pause + "/Button exit");
         EngineHost.Wait(2);
-        Assert.Equal("Choose", EngineHost.ActiveScene);
+        Assert.Equal("20/30", Play.Text(Play.Main + "Panel energy/Text"));
     }
 
     [Fact]
@@ -244,7 +246,8 @@ public class ScreenTests
         Play.Click(Fill + "/Button start");
         EngineHost.Wait(6);
         Assert.Equal("Level 2", Play.Text("Canvas/Panel Task(Clone)/Text level"));
-        Play.Start(() => Prefs("energy", 4));
+        Assert.Equal(26, PlayerPrefs.GetInt("energy"));
+        Play.Start(() => Prefs("energy", 7));
         Play.EnterLevel(1);
         Play.Click("Canvas/Panel main(Clone)/Button pause");
         Play.Click(Pause + "/Button restart");
