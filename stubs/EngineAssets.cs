@@ -55,6 +55,8 @@ namespace UnityEngine
                 case ".prefab":
                     GameObject prefab = new GameObject(Path.GetFileNameWithoutExtension(file), false);
                     prefab.placeholder = true;
+                    // Each line of the file is the path of a child that starts inactive.
+                    prefab.startInactive = File.ReadAllLines(file);
                     return prefab;
                 case ".png":
                 case ".jpg":

@@ -96,6 +96,8 @@ namespace UnityEngine
         internal bool inWorld;
         /// <summary>Comes from a placeholder prefab: makes the children and components it is asked for.</summary>
         internal bool placeholder;
+        /// <summary>On a placeholder prefab and its clones: the paths, from this object, of the children that start inactive.</summary>
+        internal string[] startInactive;
         private Transform ownTransform;
 
         public GameObject() : this("New Game Object") { }
@@ -313,6 +315,7 @@ namespace UnityEngine
             GameObject clone = new GameObject(name, false);
             clone.active = active;
             clone.placeholder = placeholder;
+            clone.startInactive = startInactive;
             clone.ownTransform.CopyLocal(ownTransform);
             if (parent != null)
             {
@@ -537,6 +540,7 @@ namespace UnityEngine
                     made.placeholder = true;
                     made.transform.parentTransform = current;
                     current.children.Add(made.transform);
+                    made.active = !ListedInactive(made.transform);
                     next = made.transform;
                 }
                 if (next == null)
@@ -546,6 +550,20 @@ namespace UnityEngine
                 current = next;
             }
             return current;
+        }
+
+        /// <summary>Whether the prefab file it was made from lists this object's path among those that start inactive.</summary>
+        private static bool ListedInactive(Transform made)
+        {
+            string path = made.gameObject.name;
+            for (Transform t = made.parentTransform; t != null; path = t.gameObject.name + "/" + path, t = t.parentTransform)
+            {
+                if (t.gameObject.startInactive != null)
+                {
+                    return Array.IndexOf(t.gameObject.startInactive, path) >= 0;
+                }
+            }
+            return false;
         }
 
         internal void CopyLocal(Transform other)

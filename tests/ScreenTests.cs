@@ -170,6 +170,7 @@ public class ScreenTests
     {
         Play.Start(() => Prefs("energy", 14, "bag_item_1", 2, "bag_item_2", 1, "bag_item_3", 1, "bag_item_4", 25));
         Play.Click(Play.Main + "Button Backpack");
+        Assert.False(On(Bag + "Panel sell"));
         Assert.Equal("2 1 1 10 10 5 ", Stacks());
         Play.Click(Bag + "Panel item/backpack button item(Clone)#4");
         Assert.Equal("Step back", Play.Text(Bag + "Panel item des(Clone)/Text name"));
