@@ -248,9 +248,9 @@ public class BagView : View<BagView> {
                     cb = () => {
                         if (Input.GetMouseButtonDown(0)) {
                             if (GameObject.Find("Canvas").GetComponent<GraphicRaycaster>().enabled) {
-                                // Reads the first touch's fingerId, so this relies on a touch
-                                // being active during the press.
-                                if (UnityEngine.EventSystems.EventSystem.current.IsPointerOverGameObject(Input.GetTouch(0).fingerId)) {
+                                // Reads the first touch's fingerId, or the mouse pointer (-1)
+                                // when no touch is active.
+                                if (UnityEngine.EventSystems.EventSystem.current.IsPointerOverGameObject(Input.touchCount > 0 ? Input.GetTouch(0).fingerId : -1)) {
                                     RectTransform rect = desPanel.GetComponent<RectTransform>();
                                     if (!RectTransformUtility.RectangleContainsScreenPoint(rect, Input.mousePosition, Camera.main)) {
                                         desPanel.SetActive(false);

@@ -402,7 +402,17 @@ namespace UnityEngine
         public static bool GetKeyDown(KeyCode key) { return keys.Contains(key); }
         public static bool GetMouseButtonDown(int button) { return mouseDown == button; }
         public static bool GetMouseButtonUp(int button) { return mouseUp == button; }
-        public static Touch GetTouch(int index) { return new Touch { fingerId = index }; }
+        /// <summary>The host has no touch screen, so there is never a touch, and GetTouch throws as Unity does.</summary>
+        public static int touchCount { get { return 0; } }
+
+        public static Touch GetTouch(int index)
+        {
+            if (index < 0 || index >= touchCount)
+            {
+                throw new ArgumentException("Index out of bounds.");
+            }
+            return new Touch { fingerId = index };
+        }
         internal static bool PointerDown { get { return mouseDown >= 0; } }
 
         internal static void PressKey(KeyCode key) { pendingKeys.Add(key); }

@@ -196,6 +196,12 @@ public class ScreenTests
         Assert.True(Play.Find("Canvas top/Image energy full toast(Clone)") != null);
         Assert.Equal(1, PlayerPrefs.GetInt("bag_item_1"));
         Assert.Equal(30, Play.Model<UserModel>().CurrentEnergy);
+        Play.Click(Bag + "Panel item/backpack button item(Clone)#0");
+        EngineHost.RunFrames(2);
+        Play.Find(Bag + "Panel item des(Clone)").transform.position += new Vector3(300, 0, 0);
+        EngineHost.Click(Bag + "Panel item");
+        EngineHost.RunFrames(2);
+        Assert.False(On(Bag + "Panel item des(Clone)"));
     }
 
     [Fact]
