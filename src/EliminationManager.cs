@@ -120,9 +120,14 @@ public class EliminationManager : Singleton<EliminationManager>
 
                 // Specials that were just created by this match (isSynthesisType) are left to
                 // trigger later. Only specials that already existed set off their own effect,
-                // timed from their own start.
+                // timed from their own start; a super's own entry is dropped first, as in
+                // CalucateColumnElimination, so that it gets its SUPER plan.
                 if (matchQizi.qiziType != QiziType.NORMAL && matchQizi.isSynthesisType == false)
                 {
+                    if (matchQizi.qiziType == QiziType.SUPER)
+                    {
+                        eliminationInfoDic.Remove(matchQizi);
+                    }
                     CalucateSpecilElimination(matchQizi, info.startTime, false);
                 }
             }

@@ -278,10 +278,13 @@ public class EliminationMatch : RalsaLio.Singleton<EliminationMatch>
                 for (int j = 0; j < horList.Count; j++)
                 {
                     XiaoChuQizi temp = horList[j];
-                    if (!bSpecialQiziType && xiaochu_qizi == temp)
+                    if (xiaochu_qizi == temp)
                     {
-                        xiaochu_qizi.isSynthesisType = true;
-                        xiaochu_qizi.qiziType = QiziType.BOOM;
+                        if (!bSpecialQiziType)
+                        {
+                            xiaochu_qizi.isSynthesisType = true;
+                            xiaochu_qizi.qiziType = QiziType.BOOM;
+                        }
                         bInsert = true;
                         break;
                     }
@@ -310,11 +313,14 @@ public class EliminationMatch : RalsaLio.Singleton<EliminationMatch>
                 for (int j = 0; j < horList.Count; j++)
                 {
                     XiaoChuQizi temp = horList[j];
-                    if (!bSpecialQiziType && xiaochu_qizi == temp)
+                    if (xiaochu_qizi == temp)
                     {
-                        xiaochu_qizi.isSynthesisType = true;
-                        xiaochu_qizi.qiziType = QiziType.SUPER;
-                        bRand = true;
+                        if (!bSpecialQiziType)
+                        {
+                            xiaochu_qizi.isSynthesisType = true;
+                            xiaochu_qizi.qiziType = QiziType.SUPER;
+                            bRand = true;
+                        }
                         bInsert = true;
                         break;
                     }
@@ -581,9 +587,8 @@ public class EliminationMatch : RalsaLio.Singleton<EliminationMatch>
                 }
             }
 
-            // Rows are indexed with no bounds check, so the band has to end up within 0..6 after
-            // shifting.
-            for(int i = tempUp; i<= tempDown; i++)// 消除范围内的棋子。
+            // Rows of the shifted band that fall outside 0..6 are skipped.
+            for(int i = Mathf.Max(tempUp, 0); i<= Mathf.Min(tempDown, 6); i++)// 消除范围内的棋子。
             {
                 for(int j = 0; j <= 9; j++)
                 {
@@ -598,7 +603,7 @@ public class EliminationMatch : RalsaLio.Singleton<EliminationMatch>
         else
         {
             // The vertical case does the same with a 4-column band from Column-1 to Column+2,
-            // which must end up within 0..9.
+            // skipping columns outside 0..9.
             int hoCol = (int)lineQizi.Column;
             int hoColSmall = (int)lineQizi.Column - 1;
             int hoColBig = (int)lineQizi.Column + 2;
@@ -624,7 +629,7 @@ public class EliminationMatch : RalsaLio.Singleton<EliminationMatch>
 
             for (int i = 0; i <= 6; i++)// 消除范围内的棋子。
             {
-                for (int j = tempUp; j <= tempDown; j++)
+                for (int j = Mathf.Max(tempUp, 0); j <= Mathf.Min(tempDown, 9); j++)
                 {
                     XiaoChuQizi temp = qiziArr[i][j] as XiaoChuQizi;
                     if (temp != null)

@@ -101,10 +101,17 @@ public class RuleTests
         Board(3, 0, 3, 1, 3, 2, 3, 3, 3, 4, 2, 2, 4, 2);
         Assert.Equal("22 30 31 32 33 34 42", Match(3, 0));
         Assert.Equal("3,2 SUPER True", Specials());
+        Board(3, 0, 3, 1, 3, 2, 3, 3, 3, 4, 2, 2, 4, 2);
+        At(2, 2).SetType(QiziType.VER_LINE);
+        Assert.Equal("22 30 31 32 33 34 42", Match(3, 0));
 
         Board(6, 0, 6, 1, 6, 2, 5, 0, 4, 0);
         Assert.Equal("40 50 60 61 62", Match(6, 2));
         Assert.Equal("6,0 BOOM True", Specials());
+        Board(6, 0, 6, 1, 6, 2, 5, 0, 4, 0);
+        At(4, 0).SetType(QiziType.VER_LINE);
+        Assert.Equal("40 50 60 61 62", Match(6, 2));
+        Assert.Equal("4,0 VER_LINE False", Specials());
         Board(3, 2, 3, 3, 3, 4, 4, 3, 5, 3);
         Assert.Equal("32 33 34 43 53", Match(5, 3));
         Assert.Equal("3,3 BOOM True", Specials());
@@ -124,6 +131,15 @@ public class RuleTests
         Assert.Equal("5 8 3456 40", Band(6, 5, QiziType.HOR_LINE));
         Assert.Equal("-1 2 0123 28", Band(3, 0, QiziType.VER_LINE));
         Assert.Equal("8 11 6789 28", Band(3, 9, QiziType.VER_LINE));
+        // With the row above (column left of) an edge line empty, the band stays on the board.
+        for (int i = 0; i < 10; i++)
+        {
+            v.qiziArr[5][i] = null;
+            v.qiziArr[i % 7][8] = null;
+        }
+        At(6, 5).SetType(QiziType.HOR_LINE);
+        Assert.Equal("46", string.Concat(EliminationMatch.Instance.SpecialLineBoomMatch(At(6, 5), At(6, 5), out _, out _, out _).Select(q => q.Row).Distinct()));
+        Assert.Equal("79", string.Concat(EliminationMatch.Instance.SpecialLineBoomMatch(At(3, 9), At(3, 9), out _, out _, out _).Select(q => q.Column).Distinct()));
     }
 
     [Fact]
@@ -169,6 +185,16 @@ public class RuleTests
         Assert.Equal(1, calls);
         EngineHost.Wait(3);
         Assert.Equal(1, calls);
+
+        // A run of three supers fires each of them, and the plan still finishes.
+        foreach (int c in new[] { 0, 1, 2 })
+        {
+            At(6, c).SetType(QiziType.SUPER);
+        }
+        em.CalucateNormalElimination(At(6, 0), 0);
+        em.ExcuteElimination(() => calls++);
+        EngineHost.Wait(10);
+        Assert.Equal((0, 2), (d.Count, calls));
     }
 
     private static GuanjiaModel Record(int seed)
