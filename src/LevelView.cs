@@ -50,7 +50,12 @@ public class LevelView : View<LevelView>
                 // current page.
                 LevelModel.CurrentLevel = int.Parse(go.transform.Find("Text level").GetComponent<Text>().text);
                 Debug.Log(index);
-                LevelDes level = levelModel.levelDesArr[index];
+                LevelDes level = levelModel.levelDesArr[currentPage * countPerPage + index];
+                // A locked level is not entered.
+                if (level.isLock)
+                {
+                    return;
+                }
                 // Entering a level needs at least 5 energy, otherwise the refill popup is
                 // requested.
                 if (userModel.CurrentEnergy >= 5)

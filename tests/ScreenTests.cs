@@ -39,6 +39,9 @@ public class ScreenTests
         Assert.True(On(Play.Level + "0/Image new") && !On(Play.Level + "0/Imageclose") && !On(Play.Level + "0/Image Star1"));
         Assert.True(On(Play.Level + "1/Imageclose") && !On(Play.Level + "1/Text level") && !On(Play.Level + "1/Image new"));
         Assert.False(On(Play.Level + "2"));
+        Play.Click(Play.Level + "1");
+        EngineHost.Wait(1);
+        Assert.Equal(("Choose", 30), (EngineHost.ActiveScene, PlayerPrefs.GetInt("energy")));
         Play.Click("Canvas/GameObject_Level(Clone)/Button left");
         Assert.Equal("1", Play.Text(Play.Level + "0/Text level"));
         Assert.True(On(Play.Level + "9") && On(Play.Level + "0/Image Star3") && !On(Play.Level + "0/Image new"));
