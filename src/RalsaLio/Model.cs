@@ -120,7 +120,8 @@ namespace RalsaLio
                 }
             }
             //首次全刷新
-            foreach (var item in binds)
+            // Over a copy, since a bind of a destroyed view removes itself from binds.
+            foreach (var item in new List<KeyValuePair<string, Action<object>>>(binds))
             {
                 if (this.GetType().GetProperty(item.Key) != null)
                 {
