@@ -350,12 +350,14 @@ public class PlayMainView : View<PlayMainView>
     }
 
     /// <summary>
-    /// Only one booster is highlighted at a time; the previous button's material is cleared first.
+    /// Only one booster is highlighted at a time; the previous button's material is destroyed and
+    /// cleared first.
     /// </summary>
     private void ChooseBtn(Button btn)
     {
         if (selectedBtn != null)
         {
+            Object.Destroy(selectedBtn.GetComponent<Image>().material);
             selectedBtn.GetComponent<Image>().material = null;
         }
 
@@ -377,6 +379,7 @@ public class PlayMainView : View<PlayMainView>
     {
         if (selectedBtn != null)
         {
+            Object.Destroy(selectedBtn.GetComponent<Image>().material);
             selectedBtn.GetComponent<Image>().material = null;
             selectedBtn = null;
         }

@@ -702,8 +702,8 @@ public class QipanView : View<QipanView>
 
         List<XiaoChuQizi> xiaochuList = new List<XiaoChuQizi>();
         // Up to Moves normal pieces are picked at random without repeats. The loop stops early if
-        // the normal pieces run out.
-        for (int i = 0; i < guanjiaModel.Moves; i++)
+        // the normal pieces run out, and picks none when there are none.
+        for (int i = 0; i < guanjiaModel.Moves && normalQiziList.Count > 0; i++)
         {
             var qizi = normalQiziList[UnityEngine.Random.Range(0, normalQiziList.Count)];
             normalQiziList.Remove(qizi);

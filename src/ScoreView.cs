@@ -65,7 +65,7 @@ public class ScoreView : View<ScoreView>
 			scoreGO.transform.localPosition += new Vector3(50, -50, 0);
 			scoreGO.GetComponent<Text>().text = string.Empty + score;
 			// A new material per label lets each floating score fade on its own without changing
-			// the shared Text material.
+			// the shared Text material; it is destroyed with the label.
 			scoreGO.transform.GetComponent<Text>().material =
 				new Material(scoreGO.transform.GetComponent<Text>().material.shader);
 			// The label first turns invisible at once, then fades in over 0.25 s while rising 80
@@ -78,6 +78,7 @@ public class ScoreView : View<ScoreView>
 				{
 					scoreGO.transform.GetComponent<Text>().material.DOFade(0, 0.5f).onComplete = () =>
 					{
+						Object.Destroy(scoreGO.transform.GetComponent<Text>().material);
 						Object.Destroy(scoreGO);
 					};
 				});

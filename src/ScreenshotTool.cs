@@ -5,11 +5,11 @@ using UnityEngine;
 
 public class ScreenshotTool : UnitySingleton<ScreenshotTool> {
     public void Screenshot() {
-        StartCoroutine(CaptureScreen(new Rect(0, 0, 1920, 1080)));
+        StartCoroutine(CaptureScreen(new Rect(0, 0, Screen.width, Screen.height)));
       }
     
     public void ScreenshotWithUI() {
-        StartCoroutine(CaptureScreenWithUI(new Rect(0, 0, 1920, 1080)));
+        StartCoroutine(CaptureScreenWithUI(new Rect(0, 0, Screen.width, Screen.height)));
     }
 
     /// <summary>
@@ -34,6 +34,7 @@ public class ScreenshotTool : UnitySingleton<ScreenshotTool> {
 
         //转为png图像二进制格式
         byte[] bytes = tex.EncodeToPNG();
+        Destroy(tex);
 
         // The name has one-second precision, so two captures in the same second write to the same
         // file. The Screenshot folder must already exist.
@@ -56,6 +57,7 @@ public class ScreenshotTool : UnitySingleton<ScreenshotTool> {
 
         // 转为png图像二进制格式
         byte[] bytes = tex.EncodeToPNG();
+        Destroy(tex);
 
         string filename = Application.dataPath + "/../Screenshot/" + System.DateTime.Now.ToString("yyyyMMddHHmmss") + ".png";
         System.IO.File.WriteAllBytes(filename, bytes);
