@@ -386,7 +386,7 @@ namespace UnityEngine
 
     public struct Touch
     {
-        public int fingerId { get; internal set; }
+        public int fingerId { get; }
     }
 
     /// <summary>Input set by the host for one frame.</summary>
@@ -405,14 +405,7 @@ namespace UnityEngine
         /// <summary>The host has no touch screen, so there is never a touch, and GetTouch throws as Unity does.</summary>
         public static int touchCount { get { return 0; } }
 
-        public static Touch GetTouch(int index)
-        {
-            if (index < 0 || index >= touchCount)
-            {
-                throw new ArgumentException("Index out of bounds.");
-            }
-            return new Touch { fingerId = index };
-        }
+        public static Touch GetTouch(int index) { throw new ArgumentException("Index out of bounds."); }
         internal static bool PointerDown { get { return mouseDown >= 0; } }
 
         internal static void PressKey(KeyCode key) { pendingKeys.Add(key); }
