@@ -215,29 +215,29 @@ public class TaskView : View<TaskView> {
 	// 一次消除动画结束 //
 	public void OnOnceEliminationEnded_MsgBind() {
 		// 判断当前的目标是否已经达成
-		bool isLevelComweiPlete = true;
+		bool isLevelComplete = true;
 		// The level is complete only if every goal is reached. An empty TaskArr counts as
 		// complete.
 		for (int i = 0; i < guanjiaModel.TaskArr.Length; i++) {
 			if (guanjiaModel.TaskArr[i].eliminateCount < guanjiaModel.TaskArr[i].totalCount) {
-				isLevelComweiPlete = false;
+				isLevelComplete = false;
 			}
 		}
 
 		// 判断是否通关 //
-		if (isLevelComweiPlete) {
+		if (isLevelComplete) {
 			Debug.Log("成功通过");
 			// At most one message is sent. With negative Moves and an unfinished goal, none is
 			// sent.
 			SendMessage("ELIMINATION_AFTER_PASS_LEVEL");
 		}
 		// 判断，步数为0，当前目标未完成，失败 //
-		else if (!isLevelComweiPlete && guanjiaModel.Moves == 0) {
+		else if (!isLevelComplete && guanjiaModel.Moves == 0) {
 			Debug.Log("失败");
 			SendMessage("FAIL_NOT_PASS_LEVEL");
 		}
 		// 判断，可以继续交换 //
-		else if (!isLevelComweiPlete && guanjiaModel.Moves > 0) {
+		else if (!isLevelComplete && guanjiaModel.Moves > 0) {
 			Debug.Log("可以继续交换");
 			SendMessage("GO_ON_GAME");
 		}
