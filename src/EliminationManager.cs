@@ -21,7 +21,7 @@ public enum EliminationType
 /// <summary>
 /// Singleton that collects, per piece, when and how it is removed (eliminationInfoDic), then
 /// replays that plan with DOTween delays. The plan must be fully calculated before
-/// ExcuteElimination runs, because each scheduled removal takes its entry out of the dictionary
+/// ExecuteElimination runs, because each scheduled removal takes its entry out of the dictionary
 /// again.
 /// </summary>
 public class EliminationManager : Singleton<EliminationManager>
@@ -72,7 +72,7 @@ public class EliminationManager : Singleton<EliminationManager>
     /// distance from qizi. For example, a piece 2 rows and 1 column away starts 3 × 0.1 = 0.3 s
     /// after startTime. Returns true only if some piece was added, or was moved to an earlier time.
     /// </summary>
-    public bool CalucateNormalElimination(XiaoChuQizi qizi, float startTime)
+    public bool CalculateNormalElimination(XiaoChuQizi qizi, float startTime)
     {
         EliminationType eliminationType;
         List<XiaoChuQizi> match = EliminationMatch.Instance.NormalMatch(qizi, out eliminationType);
@@ -88,7 +88,7 @@ public class EliminationManager : Singleton<EliminationManager>
                     eliminationTime = 0,
                     eliminationType = eliminationType
                 };
-                // The merge rule, used the same way in every Calucate method: a new entry is kept,
+                // The merge rule, used the same way in every Calculate method: a new entry is kept,
                 // and a known piece is overwritten only when the new plan ends (startTime +
                 // eliminationTime) strictly earlier. On a tie the first plan stays.
                 if (eliminationInfoDic.ContainsKey(matchQizi) == false)
@@ -121,14 +121,14 @@ public class EliminationManager : Singleton<EliminationManager>
                 // Specials that were just created by this match (isSynthesisType) are left to
                 // trigger later. Only specials that already existed set off their own effect,
                 // timed from their own start; a super's own entry is dropped first, as in
-                // CalucateColumnElimination, so that it gets its SUPER plan.
+                // CalculateColumnElimination, so that it gets its SUPER plan.
                 if (matchQizi.qiziType != QiziType.NORMAL && matchQizi.isSynthesisType == false)
                 {
                     if (matchQizi.qiziType == QiziType.SUPER)
                     {
                         eliminationInfoDic.Remove(matchQizi);
                     }
-                    CalucateSpecilElimination(matchQizi, info.startTime, false);
+                    CalculateSpecialElimination(matchQizi, info.startTime, false);
                 }
             }
         }
@@ -141,7 +141,7 @@ public class EliminationManager : Singleton<EliminationManager>
     /// startTime. bHorVer is stored on every entry it creates. Any special or normal piece it
     /// reaches is processed again through recursion.
     /// </summary>
-    public bool CalucateSpecilElimination(XiaoChuQizi qizi, float startTime, bool bHorVer = false)
+    public bool CalculateSpecialElimination(XiaoChuQizi qizi, float startTime, bool bHorVer = false)
     {
         EliminationType eliminationType;
         List<XiaoChuQizi> match = EliminationMatch.Instance.SpecialMatch(qizi, out eliminationType);
@@ -215,11 +215,11 @@ public class EliminationManager : Singleton<EliminationManager>
                 {
                     if (matchQizi.qiziType != QiziType.NORMAL)
                     {
-                        CalucateSpecilElimination(matchQizi, info.startTime, false);
+                        CalculateSpecialElimination(matchQizi, info.startTime, false);
                     }
                     else
                     {
-                        CalucateNormalElimination(matchQizi, info.startTime);
+                        CalculateNormalElimination(matchQizi, info.startTime);
                     }
                 }
             }
@@ -233,7 +233,7 @@ public class EliminationManager : Singleton<EliminationManager>
     /// per column (vertical line), counted from beginIndex. For example, with beginIndex 2, a piece
     /// on row 5 starts 0.6 s after startTime.
     /// </summary>
-    public bool CalucateSpecilLineBoomElimination(XiaoChuQizi qizi, XiaoChuQizi boomQizi, float startTime)
+    public bool CalculateSpecialLineBoomElimination(XiaoChuQizi qizi, XiaoChuQizi boomQizi, float startTime)
     {
         EliminationType eliminationType;
         int beginIndex, eliminationIndex;
@@ -285,11 +285,11 @@ public class EliminationManager : Singleton<EliminationManager>
                 // effects. Every other special reached by the sweep does.
                 if (matchQizi.qiziType != QiziType.NORMAL && matchQizi != qizi && matchQizi != boomQizi)
                 {
-                    CalucateSpecilElimination(matchQizi, info.startTime, false);
+                    CalculateSpecialElimination(matchQizi, info.startTime, false);
                 }
                 else if (matchQizi != qizi && matchQizi != boomQizi)
                 {
-                    CalucateNormalElimination(matchQizi, info.startTime);
+                    CalculateNormalElimination(matchQizi, info.startTime);
                 }
             }
         }
@@ -302,7 +302,7 @@ public class EliminationManager : Singleton<EliminationManager>
     /// not by their distance. Each newly added piece also queues a 1.5 s conversion animation that
     /// runs before any removal.
     /// </summary>
-    public bool CalucateSpecilLineSuperElimination(XiaoChuQizi qizi, XiaoChuQizi superQizi, float startTime)
+    public bool CalculateSpecialLineSuperElimination(XiaoChuQizi qizi, XiaoChuQizi superQizi, float startTime)
     {
         EliminationType eliminationType;
         List<XiaoChuQizi> match = EliminationMatch.Instance.SpecialLineSuperMatch(qizi, superQizi, out eliminationType);
@@ -349,7 +349,7 @@ public class EliminationManager : Singleton<EliminationManager>
                 {
                     // Chained effects start after the piece's own eliminationTime, not at its
                     // start.
-                    CalucateSpecilElimination(matchQizi, info.startTime + info.eliminationTime, false);
+                    CalculateSpecialElimination(matchQizi, info.startTime + info.eliminationTime, false);
                 }
             }
         }
@@ -362,7 +362,7 @@ public class EliminationManager : Singleton<EliminationManager>
     /// delays, a 1.5 s boom conversion animation per new piece, then chained effects for everything
     /// except the super itself.
     /// </summary>
-    public bool CalucateSpecilBoomSuperElimination(XiaoChuQizi boomQizi, XiaoChuQizi superQizi, float startTime)
+    public bool CalculateSpecialBoomSuperElimination(XiaoChuQizi boomQizi, XiaoChuQizi superQizi, float startTime)
     {
         EliminationType eliminationType;
         List<XiaoChuQizi> match = EliminationMatch.Instance.SpecialBoomSuperMatch(boomQizi, superQizi, out eliminationType);
@@ -405,7 +405,7 @@ public class EliminationManager : Singleton<EliminationManager>
                 EliminationInfo info = eliminationInfoDic[matchQizi];
                 if (matchQizi != superQizi)
                 {
-                    CalucateSpecilElimination(matchQizi, info.startTime + info.eliminationTime, false);
+                    CalculateSpecialElimination(matchQizi, info.startTime + info.eliminationTime, false);
                 }
             }
         }
@@ -417,7 +417,7 @@ public class EliminationManager : Singleton<EliminationManager>
     /// A normal piece swapped with a super. Every matched piece, the super included, starts
     /// together and is held for 1.5 s. Nothing is chained.
     /// </summary>
-    public bool CalucateSpecilNormalSuperElimination(XiaoChuQizi normalQizi, XiaoChuQizi superQizi, float startTime)
+    public bool CalculateSpecialNormalSuperElimination(XiaoChuQizi normalQizi, XiaoChuQizi superQizi, float startTime)
     {
         EliminationType eliminationType;
         List<XiaoChuQizi> match = EliminationMatch.Instance.SpecialNormalSuperMatch(normalQizi, superQizi, out eliminationType);
@@ -466,7 +466,7 @@ public class EliminationManager : Singleton<EliminationManager>
     /// Two supers swapped. Pieces ripple out from superQizi1 at 0.2 s per Manhattan step. No chain
     /// reaction follows, and specials hit here do not fire.
     /// </summary>
-    public bool CalucateSpecilSuperSuperElimination(XiaoChuQizi superQizi1, XiaoChuQizi superQizi2, float startTime)
+    public bool CalculateSpecialSuperSuperElimination(XiaoChuQizi superQizi1, XiaoChuQizi superQizi2, float startTime)
     {
         EliminationType eliminationType;
         List<XiaoChuQizi> match = EliminationMatch.Instance.SpecialSuperSuperMatch(superQizi1, superQizi2, out eliminationType);
@@ -503,7 +503,7 @@ public class EliminationManager : Singleton<EliminationManager>
     /// Column version of the ordinary match. Pieces are delayed by their index in the match list (i
     /// × 0.1 s) rather than by their distance from qizi.
     /// </summary>
-    public bool CalucateColumnElimination(XiaoChuQizi qizi, float startTime)
+    public bool CalculateColumnElimination(XiaoChuQizi qizi, float startTime)
     {
         EliminationType eliminationType;
         List<XiaoChuQizi> match = EliminationMatch.Instance.NormalVerMatch(qizi, out eliminationType);
@@ -545,13 +545,13 @@ public class EliminationManager : Singleton<EliminationManager>
                 if (matchQizi.qiziType != QiziType.NORMAL && matchQizi.isSynthesisType == false)
                 {
                     // The super's own entry is dropped first. Otherwise the SUPER guard in
-                    // CalucateSpecilElimination could stop it from firing. That method then writes
+                    // CalculateSpecialElimination could stop it from firing. That method then writes
                     // a fresh entry for it.
                     if (matchQizi.qiziType == QiziType.SUPER)
                     {
                         eliminationInfoDic.Remove(matchQizi);
                     }
-                    CalucateSpecilElimination(matchQizi, info.startTime, false);
+                    CalculateSpecialElimination(matchQizi, info.startTime, false);
                 }
             }
         }
@@ -560,10 +560,10 @@ public class EliminationManager : Singleton<EliminationManager>
     }
 
     /// <summary>
-    /// Row counterpart of CalucateColumnElimination, with the same timing and the same special
+    /// Row counterpart of CalculateColumnElimination, with the same timing and the same special
     /// handling.
     /// </summary>
-    public bool CalucateRowElimination(XiaoChuQizi qizi, float startTime)
+    public bool CalculateRowElimination(XiaoChuQizi qizi, float startTime)
     {
         EliminationType eliminationType;
         List<XiaoChuQizi> match = EliminationMatch.Instance.NormalHorMatch(qizi, out eliminationType);
@@ -606,7 +606,7 @@ public class EliminationManager : Singleton<EliminationManager>
                     {
                         eliminationInfoDic.Remove(matchQizi);
                     }
-                    CalucateSpecilElimination(matchQizi, info.startTime, false);
+                    CalculateSpecialElimination(matchQizi, info.startTime, false);
                 }
             }
         }
@@ -618,7 +618,7 @@ public class EliminationManager : Singleton<EliminationManager>
     /// Removes a single piece and fires it if it is a ready special. Dictionary.Add throws if the
     /// piece is already recorded, so this must only be called for a piece with no entry.
     /// </summary>
-    public bool CalucateOneElimination(XiaoChuQizi qizi, float startTime)
+    public bool CalculateOneElimination(XiaoChuQizi qizi, float startTime)
     {
         EliminationInfo info = new EliminationInfo
         {
@@ -634,7 +634,7 @@ public class EliminationManager : Singleton<EliminationManager>
             {
                 eliminationInfoDic.Remove(qizi);
             }
-            CalucateSpecilElimination(qizi, info.startTime, false);
+            CalculateSpecialElimination(qizi, info.startTime, false);
         }
 
         return true;
@@ -647,12 +647,12 @@ public class EliminationManager : Singleton<EliminationManager>
     /// NotifyEliminationFinish. If the dictionary is empty when this is called, finishCallback
     /// never runs from here.
     /// </summary>
-    public void ExcuteElimination(Action finishCallback)
+    public void ExecuteElimination(Action finishCallback)
     {
         this.finishCallback = finishCallback;
         // Schedules every recorded piece according to its plan type. All timing is relative to the
         // moment this callback runs, so it starts after any effect animations.
-        Action eliminationCallbck = () =>
+        Action eliminationCallback = () =>
          {
              foreach (KeyValuePair<XiaoChuQizi, EliminationInfo> kt in eliminationInfoDic)
              {
@@ -660,39 +660,39 @@ public class EliminationManager : Singleton<EliminationManager>
                  EliminationInfo info = kt.Value;
                  if (info.eliminationType == EliminationType.NORMAL)
                  {
-                     ExcuteNormalElimination(qizi, info);
+                     ExecuteNormalElimination(qizi, info);
                  }
                  else if (info.eliminationType == EliminationType.HOR_LINE || info.eliminationType == EliminationType.VER_LINE)
                  {
-                     ExcuteLineElimination(qizi, info);
+                     ExecuteLineElimination(qizi, info);
                  }
                  else if (info.eliminationType == EliminationType.BOOM)
                  {
-                     ExcuteBoomElimination(qizi, info);
+                     ExecuteBoomElimination(qizi, info);
                  }
                  else if (info.eliminationType == EliminationType.SUPER)
                  {
-                     ExcuteSuperElimination(qizi, info);
+                     ExecuteSuperElimination(qizi, info);
                  }
                  else if (info.eliminationType == EliminationType.LINE_BOOM)
                  {
-                     ExcuteLineBoomElimination(qizi, info);
+                     ExecuteLineBoomElimination(qizi, info);
                  }
                  else if (info.eliminationType == EliminationType.LINE_SUPER)
                  {
-                     ExcuteLineSuperElimination(qizi, info);
+                     ExecuteLineSuperElimination(qizi, info);
                  }
                  else if (info.eliminationType == EliminationType.BOOM_SUPER)
                  {
-                     ExcuteBoomSuperElimination(qizi, info);
+                     ExecuteBoomSuperElimination(qizi, info);
                  }
                  else if (info.eliminationType == EliminationType.SUPER_SUPER)
                  {
-                     ExcuteSuperSuperElimination(qizi, info);
+                     ExecuteSuperSuperElimination(qizi, info);
                  }
                  else if (info.eliminationType == EliminationType.NORMAL_SUPER)
                  {
-                     ExcuteNormalSuperElimination(qizi, info);
+                     ExecuteNormalSuperElimination(qizi, info);
                  }
              }
          };
@@ -716,14 +716,14 @@ public class EliminationManager : Singleton<EliminationManager>
                         eliminationAnimationDic.Remove(effectAni);
                         if (eliminationAnimationDic.Count == 0)
                         {
-                            eliminationCallbck.Invoke();
+                            eliminationCallback.Invoke();
                         }
                     }, false);
             }
         }
         else
         {
-            eliminationCallbck.Invoke();
+            eliminationCallback.Invoke();
         }
     }
 
@@ -731,7 +731,7 @@ public class EliminationManager : Singleton<EliminationManager>
     /// Plain match removal. Pieces created by the match (isSynthesisType) are not destroyed. They
     /// are reset with SetType at level 0 and only notified as finished.
     /// </summary>
-    private void ExcuteNormalElimination(XiaoChuQizi qizi, EliminationInfo eliminationInfo)
+    private void ExecuteNormalElimination(XiaoChuQizi qizi, EliminationInfo eliminationInfo)
     {
         if (qizi.isSynthesisType == false)
         {
@@ -801,7 +801,7 @@ public class EliminationManager : Singleton<EliminationManager>
         }
     }
 
-    private void ExcuteLineElimination(XiaoChuQizi qizi, EliminationInfo eliminationInfo)
+    private void ExecuteLineElimination(XiaoChuQizi qizi, EliminationInfo eliminationInfo)
     {
         if (qizi.qiziType == QiziType.NORMAL)
         {
@@ -853,7 +853,7 @@ public class EliminationManager : Singleton<EliminationManager>
         }
     }
 
-    private void ExcuteBoomElimination(XiaoChuQizi qizi, EliminationInfo eliminationInfo)
+    private void ExecuteBoomElimination(XiaoChuQizi qizi, EliminationInfo eliminationInfo)
     {
         if (qizi.qiziType == QiziType.NORMAL)
         {
@@ -900,7 +900,7 @@ public class EliminationManager : Singleton<EliminationManager>
         }
     }
 
-    private void ExcuteSuperElimination(XiaoChuQizi qizi, EliminationInfo eliminationInfo)
+    private void ExecuteSuperElimination(XiaoChuQizi qizi, EliminationInfo eliminationInfo)
     {
         if (qizi.qiziType == QiziType.NORMAL)
         {
@@ -925,7 +925,7 @@ public class EliminationManager : Singleton<EliminationManager>
         }
     }
 
-    private void ExcuteLineBoomElimination(XiaoChuQizi qizi, EliminationInfo eliminationInfo)
+    private void ExecuteLineBoomElimination(XiaoChuQizi qizi, EliminationInfo eliminationInfo)
     {
         // The swapped line and boom pieces are taken as plain pieces, so they are not removed
         // through their own line or boom effects a second time.
@@ -980,7 +980,7 @@ public class EliminationManager : Singleton<EliminationManager>
     /// The whole branch waits for startTime. A super that is in the match is destroyed like a plain
     /// piece, since its effect has already played as the conversion animations.
     /// </summary>
-    private void ExcuteLineSuperElimination(XiaoChuQizi qizi, EliminationInfo eliminationInfo)
+    private void ExecuteLineSuperElimination(XiaoChuQizi qizi, EliminationInfo eliminationInfo)
     {
         DOVirtual.DelayedCall(eliminationInfo.startTime, () =>
         {
@@ -1085,7 +1085,7 @@ public class EliminationManager : Singleton<EliminationManager>
     /// This runs at once, with no startTime delay. Its ordering relies on the conversion animations
     /// having already waited 1.5 s before removal began.
     /// </summary>
-    private void ExcuteBoomSuperElimination(XiaoChuQizi qizi, EliminationInfo eliminationInfo)
+    private void ExecuteBoomSuperElimination(XiaoChuQizi qizi, EliminationInfo eliminationInfo)
     {
         XiaoChuQizi superQizi = eliminationInfo.superQizi;
         if (qizi.qiziType == QiziType.BOOM)
@@ -1109,7 +1109,7 @@ public class EliminationManager : Singleton<EliminationManager>
     /// Every piece plays the plain removal effect at its ripple time. Only non-super pieces count
     /// towards tasks.
     /// </summary>
-    private void ExcuteSuperSuperElimination(XiaoChuQizi qizi, EliminationInfo eliminationInfo)
+    private void ExecuteSuperSuperElimination(XiaoChuQizi qizi, EliminationInfo eliminationInfo)
     {
         XiaoChuQizi superQizi = eliminationInfo.superQizi;
 
@@ -1128,7 +1128,7 @@ public class EliminationManager : Singleton<EliminationManager>
         }, false);
     }
 
-    private void ExcuteNormalSuperElimination(XiaoChuQizi qizi, EliminationInfo eliminationInfo)  
+    private void ExecuteNormalSuperElimination(XiaoChuQizi qizi, EliminationInfo eliminationInfo)  
     {
         XiaoChuQizi superQizi = eliminationInfo.superQizi;
         Vector3 worldPos = qizi.UI.transform.position;

@@ -272,33 +272,33 @@ public class GuanjiaModel : RalsaLio.JsonModel
                 data[i] = GetRandom();
 
                 #region 避免生成可直接消除的排列
-                int nEliminationConut = 1;  // 同值连续个数达到3个则重新生成.
+                int nEliminationCount = 1;  // 同值连续个数达到3个则重新生成.
                 // Values are redrawn until no three in a row appear along the row or down the
                 // column queue. For k = 0 or 1 the left-hand checks are skipped, so nothing wraps
                 // to the previous row.
                 if (k > 0 && data[i - 1] == data[i])
                 {
-                    nEliminationConut++;
+                    nEliminationCount++;
                     if (k > 1 && data[i - 2] == data[i])
                     {
-                        nEliminationConut++;
+                        nEliminationCount++;
                     }
                 }
-                if (nEliminationConut >= 3)
+                if (nEliminationCount >= 3)
                 {
                     continue;
                 }
 
-                nEliminationConut = 1;
+                nEliminationCount = 1;
                 if (j > 0 && data[i - 10] == data[i])
                 {
-                    nEliminationConut++;
+                    nEliminationCount++;
                     if (j > 1 && data[i - 20] == data[i])
                     {
-                        nEliminationConut++;
+                        nEliminationCount++;
                     }
                 }
-                if (nEliminationConut < 3)
+                if (nEliminationCount < 3)
                 {
                     bIsLoop = false;
                 }

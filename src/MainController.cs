@@ -117,13 +117,13 @@ public class MainController : Controller
                 var qizi = objs[0] as XiaoChuQizi;
                 var pos = (Vector3) objs[1];
                 var info = objs[2] as EliminationInfo;
-                var elimiteCount = (float) objs[3];
+                var eliminateCount = (float) objs[3];
                 if (scoreView == null)
                 {
                     Debug.Log(11);
                 }
                 
-                scoreView.OnUpdateScoreView_MsgBind(qizi,pos,info,elimiteCount);
+                scoreView.OnUpdateScoreView_MsgBind(qizi,pos,info,eliminateCount);
             });
         }
         
@@ -177,24 +177,24 @@ public class MainController : Controller
         AddMessageHandler("VER_ELIMINATION",objs =>
         {
             playMainView.SubOneVerEliminationProp();
-            qipanView.ElimiteOneColumn((XiaoChuQizi) objs[0]);
+            qipanView.EliminateOneColumn((XiaoChuQizi) objs[0]);
         });
         
         AddMessageHandler("HOR_ELIMINATION",objs =>
         {
             playMainView.SubOneHorEliminationProp();
-            qipanView.ElimiteOneRow((XiaoChuQizi) objs[0]);
+            qipanView.EliminateOneRow((XiaoChuQizi) objs[0]);
         });
         
         AddMessageHandler("HAMMER_ELIMINATION",objs =>
         {
             playMainView.SubOneHammerEliminationProp();
-            qipanView.ElimiteOne((XiaoChuQizi) objs[0]);
+            qipanView.EliminateOne((XiaoChuQizi) objs[0]);
         });
         
         AddMessageHandler("USE_MAGIC_PROP",objs =>
         {
-            playMainView.UseMagicWindProp();
+            playMainView.UseMagicWandProp();
         });
         
         AddMessageHandler("REFLASH",objs => { qipanView.Reflash();});

@@ -13,8 +13,8 @@ public class PlayMainView : View<PlayMainView>
 
     private Button selectedBtn; // 当前被选定道具按钮
     private Button stepBackBtn;
-    private Button verElimiteBtn;
-    private Button horElimiteBtn;
+    private Button verEliminateBtn;
+    private Button horEliminateBtn;
     private Button hammerBtn;
     private Button magicBtn;
     private Button reflashBtn;
@@ -81,12 +81,12 @@ public class PlayMainView : View<PlayMainView>
 
 
         // 竖直消除
-        verElimiteBtn = mRootGO.transform.Find("Panel daoju/Button missile ver").GetComponent<Button>();
-        verElimiteBtn.onClick.AddListener(() =>
+        verEliminateBtn = mRootGO.transform.Find("Panel daoju/Button missile ver").GetComponent<Button>();
+        verEliminateBtn.onClick.AddListener(() =>
         {
             UnitySingleton<AudioManager>.Instance.PlaySound("Sound/click btn");
             // Clicking the already-selected booster deselects it instead of selecting it again.
-            if (selectedBtn == verElimiteBtn)
+            if (selectedBtn == verEliminateBtn)
             {
                 CancelUseProp();
                 return;
@@ -105,7 +105,7 @@ public class PlayMainView : View<PlayMainView>
                 // SubOneVerEliminationProp when a piece is hit.
                 if (itemModel.GetItem(5).count > 0)
                 {
-                    ChooseBtn(verElimiteBtn);
+                    ChooseBtn(verEliminateBtn);
                     Singleton<GameStateMgr>.Instance.chooseProp = ChooseProp.VerElimination;
                 }
                 else
@@ -120,11 +120,11 @@ public class PlayMainView : View<PlayMainView>
         });
 
         // 水平消除
-        horElimiteBtn = mRootGO.transform.Find("Panel daoju/Button missile hor").GetComponent<Button>();
-        horElimiteBtn.onClick.AddListener(() =>
+        horEliminateBtn = mRootGO.transform.Find("Panel daoju/Button missile hor").GetComponent<Button>();
+        horEliminateBtn.onClick.AddListener(() =>
         {
             UnitySingleton<AudioManager>.Instance.PlaySound("Sound/click btn");
-            if (selectedBtn == horElimiteBtn)
+            if (selectedBtn == horEliminateBtn)
             {
                 CancelUseProp();
                 return;
@@ -140,7 +140,7 @@ public class PlayMainView : View<PlayMainView>
             {
                 if (itemModel.GetItem(6).count > 0)
                 {
-                    ChooseBtn(horElimiteBtn);
+                    ChooseBtn(horEliminateBtn);
                     Singleton<GameStateMgr>.Instance.chooseProp = ChooseProp.HorElimination;
                 }
                 else
@@ -288,28 +288,28 @@ public class PlayMainView : View<PlayMainView>
             stepBackBtn.transform.Find("Image add").gameObject.SetActive(false);
         }
 
-        verElimiteBtn.transform.Find("Text count").GetComponent<Text>().text =
+        verEliminateBtn.transform.Find("Text count").GetComponent<Text>().text =
             itemModel.GetItem(5).count + "/" + guanjiaModel.VerEliminationResidualTimes;
         // 设置提示添加按钮是否显示
         if (guanjiaModel.VerEliminationResidualTimes > 0 && itemModel.GetItem(5).count == 0)
         {
-            verElimiteBtn.transform.Find("Image add").gameObject.SetActive(true);
+            verEliminateBtn.transform.Find("Image add").gameObject.SetActive(true);
         }
         else
         {
-            verElimiteBtn.transform.Find("Image add").gameObject.SetActive(false);
+            verEliminateBtn.transform.Find("Image add").gameObject.SetActive(false);
         }
 
-        horElimiteBtn.transform.Find("Text count").GetComponent<Text>().text =
+        horEliminateBtn.transform.Find("Text count").GetComponent<Text>().text =
             itemModel.GetItem(6).count + "/" + guanjiaModel.HorEliminationResidualTimes;
         // 设置提示添加按钮是否显示
         if (guanjiaModel.HorEliminationResidualTimes > 0 && itemModel.GetItem(6).count == 0)
         {
-            horElimiteBtn.transform.Find("Image add").gameObject.SetActive(true);
+            horEliminateBtn.transform.Find("Image add").gameObject.SetActive(true);
         }
         else
         {
-            horElimiteBtn.transform.Find("Image add").gameObject.SetActive(false);
+            horEliminateBtn.transform.Find("Image add").gameObject.SetActive(false);
         }
 
         hammerBtn.transform.Find("Text count").GetComponent<Text>().text =
@@ -416,7 +416,7 @@ public class PlayMainView : View<PlayMainView>
         UpdateView();
     }
 
-    public void UseMagicWindProp()
+    public void UseMagicWandProp()
     {
         Singleton<GameStateMgr>.Instance.chooseProp = ChooseProp.None;
         itemModel.UseItem(8);

@@ -411,12 +411,12 @@ public class QipanView : View<QipanView>
         {
             DoExchange();
 
-            CalcucateEliminationQiziBeforePassLevel();
+            CalculateEliminationQiziBeforePassLevel();
             if (Singleton<EliminationManager>.Instance.CouldEliminate())
             {
                 // A move is spent only when the swap produces a clear.
                 guanjiaModel.Moves--;
-                Singleton<EliminationManager>.Instance.ExcuteElimination(() =>
+                Singleton<EliminationManager>.Instance.ExecuteElimination(() =>
                 {
 
                     FillQipan();
@@ -501,14 +501,14 @@ public class QipanView : View<QipanView>
 
                 // Each clear that is found is staggered by one more ELIMINATION_INTERVAL, so
                 // chains play one after another.
-                if (Singleton<EliminationManager>.Instance.CalucateNormalElimination(qizi, eliminationCount * CONSTANT.ELIMINATION_INTERVAL))
+                if (Singleton<EliminationManager>.Instance.CalculateNormalElimination(qizi, eliminationCount * CONSTANT.ELIMINATION_INTERVAL))
                     eliminationCount++;
             }
         }
 
         if (Singleton<EliminationManager>.Instance.CouldEliminate())
         {
-            Singleton<EliminationManager>.Instance.ExcuteElimination(() =>
+            Singleton<EliminationManager>.Instance.ExecuteElimination(() =>
             {
                 FillQipan();
                 DOVirtual.DelayedCall(1, () =>
@@ -532,7 +532,7 @@ public class QipanView : View<QipanView>
     /// pair of types. For example, two index-0 pieces give 20, indexes 0 and 1 give 110, and
     /// indexes 2 and 3 give 1100. A sum that no branch lists triggers no combo here.
     /// </summary>
-    void CalcucateEliminationQiziBeforePassLevel()
+    void CalculateEliminationQiziBeforePassLevel()
     {
         int[] arr = { 10, 100, 1000, 10000, 100000, 1000000 };
         if (ObjBegin != null && ObjEnd != null)
@@ -542,43 +542,43 @@ public class QipanView : View<QipanView>
             if (valueBegin + valueEnd == 20 || valueBegin + valueEnd == 110 || valueBegin + valueEnd == 1010 || valueBegin + valueEnd == 10010
                 || valueBegin + valueEnd == 200 || valueBegin + valueEnd == 2000 || valueBegin + valueEnd == 20000)
             {
-                Singleton<EliminationManager>.Instance.CalucateNormalElimination(ObjBegin, 0);
-                Singleton<EliminationManager>.Instance.CalucateNormalElimination(ObjEnd, 0);
+                Singleton<EliminationManager>.Instance.CalculateNormalElimination(ObjBegin, 0);
+                Singleton<EliminationManager>.Instance.CalculateNormalElimination(ObjEnd, 0);
             }
             else if (valueBegin + valueEnd == 1100)
             {
-                Singleton<EliminationManager>.Instance.CalucateSpecilElimination(ObjBegin, 0, true);
-                Singleton<EliminationManager>.Instance.CalucateSpecilElimination(ObjEnd, 0, true);
+                Singleton<EliminationManager>.Instance.CalculateSpecialElimination(ObjBegin, 0, true);
+                Singleton<EliminationManager>.Instance.CalculateSpecialElimination(ObjEnd, 0, true);
             }
             else if (valueBegin + valueEnd == 10100 || valueBegin + valueEnd == 11000)
             {
                 // Which piece is passed in which role depends on which of the two has the BOOM
                 // type.
-                var objSpecil = ObjBegin.qiziType == QiziType.BOOM ? ObjEnd : ObjBegin;
+                var objSpecial = ObjBegin.qiziType == QiziType.BOOM ? ObjEnd : ObjBegin;
                 var objNormal = ObjBegin.qiziType == QiziType.BOOM ? ObjBegin : ObjEnd;
-                Singleton<EliminationManager>.Instance.CalucateSpecilLineBoomElimination(objSpecil, objNormal, 0);
+                Singleton<EliminationManager>.Instance.CalculateSpecialLineBoomElimination(objSpecial, objNormal, 0);
             }
             else if (valueBegin + valueEnd == 100100 || valueBegin + valueEnd == 101000)
             {
-                var objSpecil = ObjBegin.qiziType == QiziType.SUPER ? ObjEnd : ObjBegin;
+                var objSpecial = ObjBegin.qiziType == QiziType.SUPER ? ObjEnd : ObjBegin;
                 var objNormal = ObjBegin.qiziType == QiziType.SUPER ? ObjBegin : ObjEnd;
-                Singleton<EliminationManager>.Instance.CalucateSpecilLineSuperElimination(objSpecil, objNormal, 0);
+                Singleton<EliminationManager>.Instance.CalculateSpecialLineSuperElimination(objSpecial, objNormal, 0);
             }
             else if (valueBegin + valueEnd == 110000)
             {
-                var objSpecilA = ObjBegin.qiziType == QiziType.SUPER ? ObjEnd : ObjBegin;
-                var objSpecilB = ObjBegin.qiziType == QiziType.SUPER ? ObjBegin : ObjEnd;
-                Singleton<EliminationManager>.Instance.CalucateSpecilBoomSuperElimination(objSpecilA, objSpecilB, 0);
+                var objSpecialA = ObjBegin.qiziType == QiziType.SUPER ? ObjEnd : ObjBegin;
+                var objSpecialB = ObjBegin.qiziType == QiziType.SUPER ? ObjBegin : ObjEnd;
+                Singleton<EliminationManager>.Instance.CalculateSpecialBoomSuperElimination(objSpecialA, objSpecialB, 0);
             }
             else if (valueBegin + valueEnd == 200000)
             {
-                Singleton<EliminationManager>.Instance.CalucateSpecilSuperSuperElimination(ObjBegin, ObjEnd, 0);
+                Singleton<EliminationManager>.Instance.CalculateSpecialSuperSuperElimination(ObjBegin, ObjEnd, 0);
             }
             else if (valueBegin + valueEnd == 100010)
             {
-                var objSpecil = ObjBegin.qiziType == QiziType.SUPER ? ObjEnd : ObjBegin;
+                var objSpecial = ObjBegin.qiziType == QiziType.SUPER ? ObjEnd : ObjBegin;
                 var objNormal = ObjBegin.qiziType == QiziType.SUPER ? ObjBegin : ObjEnd;
-                Singleton<EliminationManager>.Instance.CalucateSpecilNormalSuperElimination(objSpecil, objNormal, 0);
+                Singleton<EliminationManager>.Instance.CalculateSpecialNormalSuperElimination(objSpecial, objNormal, 0);
             }
         }
     }
@@ -739,14 +739,14 @@ public class QipanView : View<QipanView>
         eliminate.duration = 0;
         eliminate.callback = () =>
         {
-            CalculateSepcialEliminateAfterPassLevel();
+            CalculateSpecialEliminateAfterPassLevel();
         };
         // The special clear waits for the last line conversion, and it is marked as the end of the
         // sequence.
         eliminate.dependencyList.Add("set_qizi_type_to_be_line_" + (xiaochuList.Count - 1));
         eliminate.isTheLastOne = true;
         sequence.AddAction(eliminate);
-        sequence.Excute();
+        sequence.Execute();
     }
 
     /// <summary>
@@ -754,9 +754,9 @@ public class QipanView : View<QipanView>
     /// board refills and normal matches cascade, and then special pieces are checked again. The
     /// bonus phase ends only when a special pass finds nothing to clear.
     /// </summary>
-    void CalculateSepcialEliminateAfterPassLevel()
+    void CalculateSpecialEliminateAfterPassLevel()
     {
-        List<XiaoChuQizi> specilQiziList = new List<XiaoChuQizi>();
+        List<XiaoChuQizi> specialQiziList = new List<XiaoChuQizi>();
 
         for (int r = 0; r <= 6; r++)
         {
@@ -770,25 +770,25 @@ public class QipanView : View<QipanView>
                 XiaoChuQizi qizi = qiziArr[r][c] as XiaoChuQizi;
                 if (qizi.qiziType != QiziType.NORMAL)
                 {
-                    specilQiziList.Add(qizi);
+                    specialQiziList.Add(qizi);
                 }
             }
         }
 
         int eliminationCount = 0;
-        for (int i = 0; i < specilQiziList.Count; i++)
+        for (int i = 0; i < specialQiziList.Count; i++)
         {
-            var qizi = specilQiziList[i];
+            var qizi = specialQiziList[i];
             if (qizi != null && !Singleton<EliminationManager>.Instance.ContainsQizi(qizi))
             {
-                if (Singleton<EliminationManager>.Instance.CalucateSpecilElimination(qizi, eliminationCount * CONSTANT.ELIMINATION_INTERVAL, false))
+                if (Singleton<EliminationManager>.Instance.CalculateSpecialElimination(qizi, eliminationCount * CONSTANT.ELIMINATION_INTERVAL, false))
                     eliminationCount++;
             }
         }
 
         if (Singleton<EliminationManager>.Instance.CouldEliminate())
         {
-            Singleton<EliminationManager>.Instance.ExcuteElimination(() =>
+            Singleton<EliminationManager>.Instance.ExecuteElimination(() =>
             {
                 FillQipan();
                 DOVirtual.DelayedCall(1, () =>
@@ -836,14 +836,14 @@ public class QipanView : View<QipanView>
             var qizi = normalQiziList[i];
             if (qizi != null && !Singleton<EliminationManager>.Instance.ContainsQizi(qizi))
             {
-                if (Singleton<EliminationManager>.Instance.CalucateNormalElimination(qizi, eliminationCount * CONSTANT.ELIMINATION_INTERVAL))
+                if (Singleton<EliminationManager>.Instance.CalculateNormalElimination(qizi, eliminationCount * CONSTANT.ELIMINATION_INTERVAL))
                     eliminationCount++;
             }
         }
 
         if (Singleton<EliminationManager>.Instance.CouldEliminate())
         {
-            Singleton<EliminationManager>.Instance.ExcuteElimination(() =>
+            Singleton<EliminationManager>.Instance.ExecuteElimination(() =>
             {
                 FillQipan();
                 DOVirtual.DelayedCall(1, () =>
@@ -854,7 +854,7 @@ public class QipanView : View<QipanView>
         }
         else
         {
-            CalculateSepcialEliminateAfterPassLevel();
+            CalculateSpecialEliminateAfterPassLevel();
         }
     }
     #endregion
@@ -976,13 +976,13 @@ public class QipanView : View<QipanView>
     /// Power-up effects only take the board once a clear is found. They then run the same refill
     /// and cascade loop as a swap.
     /// </summary>
-    public void ElimiteOneColumn(XiaoChuQizi qizi)
+    public void EliminateOneColumn(XiaoChuQizi qizi)
     {
-        Singleton<EliminationManager>.Instance.CalucateColumnElimination(qizi, 0);
+        Singleton<EliminationManager>.Instance.CalculateColumnElimination(qizi, 0);
         if (Singleton<EliminationManager>.Instance.CouldEliminate())
         {
             enableExchange = false;
-            Singleton<EliminationManager>.Instance.ExcuteElimination(() =>
+            Singleton<EliminationManager>.Instance.ExecuteElimination(() =>
             {
                 FillQipan();
                 DOVirtual.DelayedCall(1, () =>
@@ -1005,13 +1005,13 @@ public class QipanView : View<QipanView>
         }
     }
 
-    public void ElimiteOneRow(XiaoChuQizi qizi)
+    public void EliminateOneRow(XiaoChuQizi qizi)
     {
-        Singleton<EliminationManager>.Instance.CalucateRowElimination(qizi, 0);
+        Singleton<EliminationManager>.Instance.CalculateRowElimination(qizi, 0);
         if (Singleton<EliminationManager>.Instance.CouldEliminate())
         {
             enableExchange = false;
-            Singleton<EliminationManager>.Instance.ExcuteElimination(() =>
+            Singleton<EliminationManager>.Instance.ExecuteElimination(() =>
             {
                 FillQipan();
                 DOVirtual.DelayedCall(1, () =>
@@ -1032,9 +1032,9 @@ public class QipanView : View<QipanView>
         }
     }
 
-    public void ElimiteOne(XiaoChuQizi qizi)
+    public void EliminateOne(XiaoChuQizi qizi)
     {
-        Singleton<EliminationManager>.Instance.CalucateOneElimination(qizi, 0);
+        Singleton<EliminationManager>.Instance.CalculateOneElimination(qizi, 0);
         if (Singleton<EliminationManager>.Instance.CouldEliminate())
         {
             enableExchange = false;
@@ -1045,7 +1045,7 @@ public class QipanView : View<QipanView>
             // 1s.
             DOVirtual.DelayedCall(0.5f, () =>
             {
-                Singleton<EliminationManager>.Instance.ExcuteElimination(() =>
+                Singleton<EliminationManager>.Instance.ExecuteElimination(() =>
                 {
                     FillQipan();
                     DOVirtual.DelayedCall(1, () =>

@@ -1,5 +1,5 @@
 /// <summary>
-/// Kind of a piece. The order matters: QipanView.CalcucateEliminationQiziBeforePassLevel uses the
+/// Kind of a piece. The order matters: QipanView.CalculateEliminationQiziBeforePassLevel uses the
 /// value as an index into a table of powers of ten.
 /// </summary>
 public enum QiziType

@@ -29,7 +29,7 @@ public class SequenceDefine
     /// <summary>
     /// Starts every action without pending dependencies.
     /// </summary>
-    public void Excute()
+    public void Execute()
     {
         StartReadyActions();
     }
@@ -43,7 +43,7 @@ public class SequenceDefine
                 continue;
             startedActions.Add(action);
             // Even a delay or duration of 0 waits for the next frame, so callbacks never run
-            // inside AddAction or Excute.
+            // inside AddAction or Execute.
             DOVirtual.DelayedCall(action.delay, () =>
             {
                 if (action.callback != null)

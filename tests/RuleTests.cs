@@ -154,28 +154,28 @@ public class RuleTests
         d[At(0, 0)] = tie;
         d[At(0, 1)] = new EliminationInfo { startTime = 0, eliminationTime = 1.5f, eliminationType = EliminationType.SUPER };
         d[At(0, 2)] = early;
-        Assert.True(em.CalucateNormalElimination(At(0, 1), 0.1f));
+        Assert.True(em.CalculateNormalElimination(At(0, 1), 0.1f));
         Assert.Same(tie, d[At(0, 0)]);
         Assert.Same(early, d[At(0, 2)]);
         Assert.Equal((0.1f, 0f, EliminationType.NORMAL), (d[At(0, 1)].startTime, d[At(0, 1)].eliminationTime, d[At(0, 1)].eliminationType));
-        Assert.False(em.CalucateNormalElimination(At(0, 1), 0.1f));
+        Assert.False(em.CalculateNormalElimination(At(0, 1), 0.1f));
 
         d.Clear();
         XiaoChuQizi s = At(3, 3);
         s.SetType(QiziType.SUPER);
         d[s] = new EliminationInfo { startTime = 5, eliminationType = EliminationType.SUPER };
-        Assert.False(em.CalucateSpecilElimination(s, 0));
+        Assert.False(em.CalculateSpecialElimination(s, 0));
         Assert.Single(d);
         Assert.Equal(5, d[s].startTime);
         d[s] = new EliminationInfo { startTime = 5 };
-        Assert.True(em.CalucateSpecilElimination(s, 0));
+        Assert.True(em.CalculateSpecialElimination(s, 0));
         Assert.Equal((0f, EliminationType.SUPER), (d[s].startTime, d[s].eliminationType));
 
         d.Clear();
         Board(0, 0, 0, 1, 0, 2);
-        em.CalucateNormalElimination(At(0, 0), 0);
+        em.CalculateNormalElimination(At(0, 0), 0);
         int calls = 0;
-        em.ExcuteElimination(() => calls++);
+        em.ExecuteElimination(() => calls++);
         for (int i = 0; i < 90 && d.Count > 0; i++)
         {
             Assert.Equal(0, calls);
@@ -191,8 +191,8 @@ public class RuleTests
         {
             At(6, c).SetType(QiziType.SUPER);
         }
-        em.CalucateNormalElimination(At(6, 0), 0);
-        em.ExcuteElimination(() => calls++);
+        em.CalculateNormalElimination(At(6, 0), 0);
+        em.ExecuteElimination(() => calls++);
         EngineHost.Wait(10);
         Assert.Equal((0, 2), (d.Count, calls));
     }

@@ -21,11 +21,11 @@ namespace RalsaLio
 
         public Action<ResourceWrap> Callback;
 
-        public ResourceWrap(string relativePath, ResourceLocation location, Action<ResourceWrap> callbck = null)
+        public ResourceWrap(string relativePath, ResourceLocation location, Action<ResourceWrap> callback = null)
         {
             RelativePath = relativePath;
             ResLocation = location;
-            Callback = callbck;
+            Callback = callback;
         }
         /// <summary>
         /// Only png or jpg from Resources are loaded; any other case only logs an error and leaves
@@ -71,7 +71,7 @@ namespace RalsaLio
             }
             else if (ResLocation == ResourceLocation.StreamingAssets)
             {
-                string path = GetWWWFileProtocalPathForStreamingAssets(RelativePath);
+                string path = GetWWWFileProtocolPathForStreamingAssets(RelativePath);
                 WWW www = new WWW(path);
                 yield return www;
                 // Errors are only logged; the callback still runs and may get an empty texture.
@@ -142,7 +142,7 @@ namespace RalsaLio
             Callback(this);
         }
 
-        public string GetWWWFileProtocalPathForStreamingAssets(string path)
+        public string GetWWWFileProtocolPathForStreamingAssets(string path)
         {
             return WWW_FILE_PREFIX + Application.streamingAssetsPath+"/" + path;
         }
