@@ -3,7 +3,7 @@ namespace RalsaLio
     /// <summary>
     /// Marker subclass with no members of its own.
     /// </summary>
-    public class SqlliteModel : Model
+    public class SqliteModel : Model
     {
     }
 }
