@@ -155,7 +155,7 @@ public class BagView : View<BagView> {
             do {
                 GameObject go = GameObject.Instantiate(ResMgr.Load<GameObject>("Prefabs/backpack button item"));
 
-                Texture2D tt = Resources.Load<Texture2D>(item.imagePath); ;
+                Texture2D tt = Resources.Load<Texture2D>(item.imagePath);
                 // The sprite covers the whole texture, with its pivot at the centre.
                 go.transform.Find("Image item").GetComponent<Image>().sprite = Sprite.Create(tt, new Rect(0, 0, tt.width, tt.height), Vector2.one / 2);
                 go.transform.Find("Image item").GetComponent<Image>().SetNativeSize();

@@ -1087,7 +1087,6 @@ public class EliminationManager : Singleton<EliminationManager>
     /// </summary>
     private void ExecuteBoomSuperElimination(XiaoChuQizi qizi, EliminationInfo eliminationInfo)
     {
-        XiaoChuQizi superQizi = eliminationInfo.superQizi;
         if (qizi.qiziType == QiziType.BOOM)
         {
             Vector3 worldPos = qizi.UI.transform.position;
@@ -1111,8 +1110,6 @@ public class EliminationManager : Singleton<EliminationManager>
     /// </summary>
     private void ExecuteSuperSuperElimination(XiaoChuQizi qizi, EliminationInfo eliminationInfo)
     {
-        XiaoChuQizi superQizi = eliminationInfo.superQizi;
-
         Vector3 worldPos = qizi.UI.transform.position;
         DOVirtual.DelayedCall(eliminationInfo.startTime, () =>
         {

@@ -27,7 +27,7 @@ public class EliminationMatch : RalsaLio.Singleton<EliminationMatch>
         // The swapped tile is always element 0, so index 1 in a plain four-run is its nearest
         // neighbour to the left, or to the right if there is none on the left.
         horList.Add(qizi);
-        for (int i = (int)qizi.Column - 1; i >= 0; i--)
+        for (int i = qizi.Column - 1; i >= 0; i--)
         {
             XiaoChuQizi temp = qiziArr[qizi.Row][i] as XiaoChuQizi;
             if (temp != null && temp.Value == qizi.Value)
@@ -73,7 +73,7 @@ public class EliminationMatch : RalsaLio.Singleton<EliminationMatch>
 
         List<XiaoChuQizi> verList = new List<XiaoChuQizi>();
         verList.Add(qizi);
-        for (int i = (int)qizi.Row - 1; i >= 0; i--)
+        for (int i = qizi.Row - 1; i >= 0; i--)
         {
             XiaoChuQizi temp = qiziArr[i][qizi.Column] as XiaoChuQizi;
             if (temp != null && temp.Value == qizi.Value)
@@ -126,7 +126,7 @@ public class EliminationMatch : RalsaLio.Singleton<EliminationMatch>
                     // both lists; the T branch below relies on that to find the crossing.
                     horList.Clear();
                     horList.Add(verList[i]);
-                    for (int j = (int)verList[i].Column - 1; j >= 0; j--)
+                    for (int j = verList[i].Column - 1; j >= 0; j--)
                     {
                         XiaoChuQizi temp = qiziArr[verList[i].Row][j] as XiaoChuQizi;
                         if (temp != null && temp.Value == verList[i].Value)
@@ -179,7 +179,7 @@ public class EliminationMatch : RalsaLio.Singleton<EliminationMatch>
                 {
                     verList.Clear();
                     verList.Add(horList[i]);
-                    for (int j = (int)horList[i].Row - 1; j >= 0; j--)
+                    for (int j = horList[i].Row - 1; j >= 0; j--)
                     {
                         XiaoChuQizi temp = qiziArr[j][horList[i].Column] as XiaoChuQizi;
                         if (temp != null && temp.Value == horList[i].Value)
@@ -386,7 +386,6 @@ public class EliminationMatch : RalsaLio.Singleton<EliminationMatch>
     {
         Qizi[][] qiziArr = qizi.view.qiziArr;
         int row = qizi.Row;
-        int column = qizi.Column;
 
         eliminationType = EliminationType.HOR_LINE;
 
@@ -412,7 +411,6 @@ public class EliminationMatch : RalsaLio.Singleton<EliminationMatch>
     List<XiaoChuQizi> SpecialVerLineMatch(XiaoChuQizi qizi, out EliminationType eliminationType)
     {
         Qizi[][] qiziArr = qizi.view.qiziArr;
-        int row = qizi.Row;
         int column = qizi.Column;
 
         eliminationType = EliminationType.VER_LINE;
@@ -561,9 +559,9 @@ public class EliminationMatch : RalsaLio.Singleton<EliminationMatch>
         if(lineQizi.qiziType == QiziType.HOR_LINE)
         {
             // The band is 4 rows, from Row-1 to Row+2. For Row 3 that is rows 2..5.
-            int hoRow = (int)lineQizi.Row;
-            int hoRowSmall = (int)lineQizi.Row - 1;
-            int hoRowBig = (int)lineQizi.Row + 2;
+            int hoRow = lineQizi.Row;
+            int hoRowSmall = lineQizi.Row - 1;
+            int hoRowBig = lineQizi.Row + 2;
             int tempUp = hoRowSmall;
             int tempDown = hoRowBig;
 
@@ -604,9 +602,9 @@ public class EliminationMatch : RalsaLio.Singleton<EliminationMatch>
         {
             // The vertical case does the same with a 4-column band from Column-1 to Column+2,
             // skipping columns outside 0..9.
-            int hoCol = (int)lineQizi.Column;
-            int hoColSmall = (int)lineQizi.Column - 1;
-            int hoColBig = (int)lineQizi.Column + 2;
+            int hoCol = lineQizi.Column;
+            int hoColSmall = lineQizi.Column - 1;
+            int hoColBig = lineQizi.Column + 2;
             int tempUp = hoColSmall;
             int tempDown = hoColBig;
 

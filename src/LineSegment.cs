@@ -47,19 +47,16 @@ public class LineSegment
     {
         Vector3 ls_p = lineSegment.point1;
         Vector3 ls_ab = lineSegment.vec;
-
-        Vector3 ba_p = point1;
-        Vector3 ba_ab = vec;
         // 2D cross product in XZ; zero means parallel or collinear, which always counts as no
         // intersection.
-        float xMultiplyz = ls_ab.x * ba_ab.z - ls_ab.z * ba_ab.x;
+        float xMultiplyz = ls_ab.x * vec.z - ls_ab.z * vec.x;
         if (xMultiplyz != 0)
         {
             //两线段相交
-            float t2 = (ba_p.x * ba_ab.z - ba_p.z * ba_ab.x - ls_p.x * ba_ab.z + ls_p.z * ba_ab.x) / xMultiplyz;
+            float t2 = (point1.x * vec.z - point1.z * vec.x - ls_p.x * vec.z + ls_p.z * vec.x) / xMultiplyz;
             // The parameter along this segment is taken on whichever of x and z it spans more, so a
             // segment along z does not divide by zero.
-            float t1 = Mathf.Abs(ba_ab.x) >= Mathf.Abs(ba_ab.z) ? (ls_p.x + t2 * ls_ab.x - ba_p.x) / ba_ab.x : (ls_p.z + t2 * ls_ab.z - ba_p.z) / ba_ab.z;
+            float t1 = Mathf.Abs(vec.x) >= Mathf.Abs(vec.z) ? (ls_p.x + t2 * ls_ab.x - point1.x) / vec.x : (ls_p.z + t2 * ls_ab.z - point1.z) / vec.z;
             Debug.Log("t1: " + t1 + " t2:" + t2);
             // t1 and t2 are parameters along each segment; both within [0,1] means the crossing
             // lies on both, endpoints included.

@@ -235,7 +235,7 @@ public class MainController : Controller
         playMainView.Show();
 
 // 加载棋盘
-        qipanView = View<QipanView>.AsyncCreate(this, "Prefabs/Game/GameObject qipan") as QipanView;
+        qipanView = View<QipanView>.AsyncCreate(this, "Prefabs/Game/GameObject qipan");
         qipanView.Show();
 
 // 加载关卡任务面板
@@ -243,20 +243,20 @@ public class MainController : Controller
         taskView.Show();
 
 // 加载分数统计面板
-        scoreView = View<ScoreView>.AsyncCreate(this, "Prefabs/Game/Panel Score") as ScoreView;
+        scoreView = View<ScoreView>.AsyncCreate(this, "Prefabs/Game/Panel Score");
         scoreView.Show();
 
 
 // 过关面板、通关失败面板
-        successView = View<SuccessView>.AsyncCreate(this, "Prefabs/Game/Panel Pass Level") as SuccessView;
-        failView = View<FailView>.AsyncCreate(this, "Prefabs/Game/Panel Not Pass Level") as FailView;
+        successView = View<SuccessView>.AsyncCreate(this, "Prefabs/Game/Panel Pass Level");
+        failView = View<FailView>.AsyncCreate(this, "Prefabs/Game/Panel Not Pass Level");
 // 体力不足面板
-        lackEnergyView = View<LackEnergyView>.AsyncCreate(this, "Prefabs/Game/Panel fill energy") as LackEnergyView;
+        lackEnergyView = View<LackEnergyView>.AsyncCreate(this, "Prefabs/Game/Panel fill energy");
 //点数买道具
-        buyItemView = View<BuyItemView>.AsyncCreate(this, "Prefabs/Game/Panel buy") as BuyItemView;
+        buyItemView = View<BuyItemView>.AsyncCreate(this, "Prefabs/Game/Panel buy");
 
 // 暂停面板
-        pauseView = View<PauseView>.AsyncCreate(this, "Canvas3", "Prefabs/Game/Panel setting") as PauseView;
+        pauseView = View<PauseView>.AsyncCreate(this, "Canvas3", "Prefabs/Game/Panel setting");
 
         if (LevelEditor.EnableEditor)
         {

@@ -182,8 +182,7 @@ public class QipanView : View<QipanView>
         TextAsset ta = Resources.Load<TextAsset>(guanjiaModel.QipanLayoutFilePath);
         if (ta == null)
             ta = Resources.Load<TextAsset>("Model/qipan_layout_default");
-        string ver = ta.text;
-        string[] arr = ver.Split(',');
+        string[] arr = ta.text.Split(',');
         for (int i = 0; i < 70; i++)
         {
             data[i] = int.Parse(arr[i]);

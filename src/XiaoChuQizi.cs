@@ -156,8 +156,7 @@ public class XiaoChuQizi : Qizi
 	{
 		// The copy gets a new UI object with no input listeners and keeps only position and Value;
 		// qiziType is not carried over.
-		var temp = new XiaoChuQizi(view, Row, Column, Value, false);
-		return temp;
+		return new XiaoChuQizi(view, Row, Column, Value, false);
 	}
 
 	/// <summary>
@@ -244,12 +243,11 @@ public class XiaoChuQizi : Qizi
 
 	public void DeleteLine()
 	{
-		var temp = UI.transform.localPosition;
 		var effect = Object.Instantiate(ResMgr.Load<GameObject>("Prefabs/line effect"));
 		effect.transform.SetParent(view.mRootGO.transform.Find("GameObject digit"), false);
 		if (qiziType == QiziType.VER_LINE) effect.transform.localEulerAngles = new Vector3(0, 0, 90);
 		// The large negative z places the effect in front of the pieces.
-		effect.transform.localPosition = temp + new Vector3(0, 0, -3100);
+		effect.transform.localPosition = UI.transform.localPosition + new Vector3(0, 0, -3100);
 		// Line effects are removed after 1 second and bomb effects after 3, even though the piece
 		// itself goes at once.
 		DOVirtual.DelayedCall(1f, () => { Object.Destroy(effect); });
