@@ -50,7 +50,7 @@ public class PlayMainView : View<PlayMainView>
             // never sent to the shop.
             if (guanjiaModel.StepBackResidualTimes > 0)
             {
-                if (itemModel.GetItem(4).count > 0)
+                if (itemModel.GetItem(ItemModel.STEP_BACK_ID).count > 0)
                 {
                     // 不存在历史
                     if (!guanjiaModel.HasHistoryRecord())
@@ -61,7 +61,7 @@ public class PlayMainView : View<PlayMainView>
 
                     // STEP_BACK is sent before the item and use counts are spent.
                     SendMessage("STEP_BACK");
-                    itemModel.UseItem(4);
+                    itemModel.UseItem(ItemModel.STEP_BACK_ID);
                     guanjiaModel.StepBackResidualTimes--;
                     UpdateView();
 
@@ -70,7 +70,7 @@ public class PlayMainView : View<PlayMainView>
                 }
                 else
                 {
-                    SendMessage("BUY_ITEM", itemModel.GetItem(4));
+                    SendMessage("BUY_ITEM", itemModel.GetItem(ItemModel.STEP_BACK_ID));
                 }
             }
             else
@@ -103,14 +103,14 @@ public class PlayMainView : View<PlayMainView>
             {
                 // Selecting only marks the booster; item and use counts drop later in
                 // SubOneVerEliminationProp when a piece is hit.
-                if (itemModel.GetItem(5).count > 0)
+                if (itemModel.GetItem(ItemModel.VER_ELIMINATION_ID).count > 0)
                 {
                     ChooseBtn(verEliminateBtn);
                     Singleton<GameStateMgr>.Instance.chooseProp = ChooseProp.VerElimination;
                 }
                 else
                 {
-                    SendMessage("BUY_ITEM", itemModel.GetItem(5));
+                    SendMessage("BUY_ITEM", itemModel.GetItem(ItemModel.VER_ELIMINATION_ID));
                 }
             }
             else
@@ -138,14 +138,14 @@ public class PlayMainView : View<PlayMainView>
 
             if (guanjiaModel.HorEliminationResidualTimes > 0)
             {
-                if (itemModel.GetItem(6).count > 0)
+                if (itemModel.GetItem(ItemModel.HOR_ELIMINATION_ID).count > 0)
                 {
                     ChooseBtn(horEliminateBtn);
                     Singleton<GameStateMgr>.Instance.chooseProp = ChooseProp.HorElimination;
                 }
                 else
                 {
-                    SendMessage("BUY_ITEM", itemModel.GetItem(6));
+                    SendMessage("BUY_ITEM", itemModel.GetItem(ItemModel.HOR_ELIMINATION_ID));
                 }
             }
             else
@@ -174,14 +174,14 @@ public class PlayMainView : View<PlayMainView>
 
             if (guanjiaModel.HammerResidualTimes > 0)
             {
-                if (itemModel.GetItem(7).count > 0)
+                if (itemModel.GetItem(ItemModel.HAMMER_ID).count > 0)
                 {
                     ChooseBtn(hammerBtn);
                     Singleton<GameStateMgr>.Instance.chooseProp = ChooseProp.Hammer;
                 }
                 else
                 {
-                    SendMessage("BUY_ITEM", itemModel.GetItem(7));
+                    SendMessage("BUY_ITEM", itemModel.GetItem(ItemModel.HAMMER_ID));
                 }
             }
             else
@@ -210,14 +210,14 @@ public class PlayMainView : View<PlayMainView>
 
             if (guanjiaModel.MagicResidualTimes > 0)
             {
-                if (itemModel.GetItem(8).count > 0)
+                if (itemModel.GetItem(ItemModel.MAGIC_ID).count > 0)
                 {
                     ChooseBtn(magicBtn);
                     Singleton<GameStateMgr>.Instance.chooseProp = ChooseProp.Magic;
                 }
                 else
                 {
-                    SendMessage("BUY_ITEM", itemModel.GetItem(8));
+                    SendMessage("BUY_ITEM", itemModel.GetItem(ItemModel.MAGIC_ID));
                 }
             }
             else
@@ -240,10 +240,10 @@ public class PlayMainView : View<PlayMainView>
 
             if (guanjiaModel.ReflashResidualTimes > 0)
             {
-                if (itemModel.GetItem(9).count > 0)
+                if (itemModel.GetItem(ItemModel.REFLASH_ID).count > 0)
                 {
                     SendMessage("REFLASH");
-                    itemModel.UseItem(9);
+                    itemModel.UseItem(ItemModel.REFLASH_ID);
                     guanjiaModel.ReflashResidualTimes--;
                     UpdateView();
 
@@ -252,7 +252,7 @@ public class PlayMainView : View<PlayMainView>
                 }
                 else
                 {
-                    SendMessage("BUY_ITEM", itemModel.GetItem(9));
+                    SendMessage("BUY_ITEM", itemModel.GetItem(ItemModel.REFLASH_ID));
                 }
             }
             else
@@ -277,9 +277,9 @@ public class PlayMainView : View<PlayMainView>
     {
         // Label shows "owned/uses left", e.g. 2 items with 3 uses left reads "2/3".
         stepBackBtn.transform.Find("Text count").GetComponent<Text>().text =
-            itemModel.GetItem(4).count + "/" + guanjiaModel.StepBackResidualTimes;
+            itemModel.GetItem(ItemModel.STEP_BACK_ID).count + "/" + guanjiaModel.StepBackResidualTimes;
         // 设置提示添加按钮是否显示
-        if (guanjiaModel.StepBackResidualTimes > 0 && itemModel.GetItem(4).count == 0)
+        if (guanjiaModel.StepBackResidualTimes > 0 && itemModel.GetItem(ItemModel.STEP_BACK_ID).count == 0)
         {
             stepBackBtn.transform.Find("Image add").gameObject.SetActive(true);
         }
@@ -289,9 +289,9 @@ public class PlayMainView : View<PlayMainView>
         }
 
         verEliminateBtn.transform.Find("Text count").GetComponent<Text>().text =
-            itemModel.GetItem(5).count + "/" + guanjiaModel.VerEliminationResidualTimes;
+            itemModel.GetItem(ItemModel.VER_ELIMINATION_ID).count + "/" + guanjiaModel.VerEliminationResidualTimes;
         // 设置提示添加按钮是否显示
-        if (guanjiaModel.VerEliminationResidualTimes > 0 && itemModel.GetItem(5).count == 0)
+        if (guanjiaModel.VerEliminationResidualTimes > 0 && itemModel.GetItem(ItemModel.VER_ELIMINATION_ID).count == 0)
         {
             verEliminateBtn.transform.Find("Image add").gameObject.SetActive(true);
         }
@@ -301,9 +301,9 @@ public class PlayMainView : View<PlayMainView>
         }
 
         horEliminateBtn.transform.Find("Text count").GetComponent<Text>().text =
-            itemModel.GetItem(6).count + "/" + guanjiaModel.HorEliminationResidualTimes;
+            itemModel.GetItem(ItemModel.HOR_ELIMINATION_ID).count + "/" + guanjiaModel.HorEliminationResidualTimes;
         // 设置提示添加按钮是否显示
-        if (guanjiaModel.HorEliminationResidualTimes > 0 && itemModel.GetItem(6).count == 0)
+        if (guanjiaModel.HorEliminationResidualTimes > 0 && itemModel.GetItem(ItemModel.HOR_ELIMINATION_ID).count == 0)
         {
             horEliminateBtn.transform.Find("Image add").gameObject.SetActive(true);
         }
@@ -313,9 +313,9 @@ public class PlayMainView : View<PlayMainView>
         }
 
         hammerBtn.transform.Find("Text count").GetComponent<Text>().text =
-            itemModel.GetItem(7).count + "/" + guanjiaModel.HammerResidualTimes;
+            itemModel.GetItem(ItemModel.HAMMER_ID).count + "/" + guanjiaModel.HammerResidualTimes;
         // 设置提示添加按钮是否显示
-        if (guanjiaModel.HammerResidualTimes > 0 && itemModel.GetItem(7).count == 0)
+        if (guanjiaModel.HammerResidualTimes > 0 && itemModel.GetItem(ItemModel.HAMMER_ID).count == 0)
         {
             hammerBtn.transform.Find("Image add").gameObject.SetActive(true);
         }
@@ -325,9 +325,9 @@ public class PlayMainView : View<PlayMainView>
         }
 
         magicBtn.transform.Find("Text count").GetComponent<Text>().text =
-            itemModel.GetItem(8).count + "/" + guanjiaModel.MagicResidualTimes;
+            itemModel.GetItem(ItemModel.MAGIC_ID).count + "/" + guanjiaModel.MagicResidualTimes;
         // 设置提示添加按钮是否显示
-        if (guanjiaModel.MagicResidualTimes > 0 && itemModel.GetItem(8).count == 0)
+        if (guanjiaModel.MagicResidualTimes > 0 && itemModel.GetItem(ItemModel.MAGIC_ID).count == 0)
         {
             magicBtn.transform.Find("Image add").gameObject.SetActive(true);
         }
@@ -337,9 +337,9 @@ public class PlayMainView : View<PlayMainView>
         }
 
         reflashBtn.transform.Find("Text count").GetComponent<Text>().text =
-            itemModel.GetItem(9).count + "/" + guanjiaModel.ReflashResidualTimes;
+            itemModel.GetItem(ItemModel.REFLASH_ID).count + "/" + guanjiaModel.ReflashResidualTimes;
         // 设置提示添加按钮是否显示
-        if (guanjiaModel.ReflashResidualTimes > 0 && itemModel.GetItem(9).count == 0)
+        if (guanjiaModel.ReflashResidualTimes > 0 && itemModel.GetItem(ItemModel.REFLASH_ID).count == 0)
         {
             reflashBtn.transform.Find("Image add").gameObject.SetActive(true);
         }
@@ -392,7 +392,7 @@ public class PlayMainView : View<PlayMainView>
     public void SubOneVerEliminationProp()
     {
         Singleton<GameStateMgr>.Instance.chooseProp = ChooseProp.None;
-        itemModel.UseItem(5);
+        itemModel.UseItem(ItemModel.VER_ELIMINATION_ID);
         UnChooseUI();
         guanjiaModel.VerEliminationResidualTimes--;
         UpdateView();
@@ -401,7 +401,7 @@ public class PlayMainView : View<PlayMainView>
     public void SubOneHorEliminationProp()
     {
         Singleton<GameStateMgr>.Instance.chooseProp = ChooseProp.None;
-        itemModel.UseItem(6);
+        itemModel.UseItem(ItemModel.HOR_ELIMINATION_ID);
         UnChooseUI();
         guanjiaModel.HorEliminationResidualTimes--;
         UpdateView();
@@ -410,7 +410,7 @@ public class PlayMainView : View<PlayMainView>
     public void SubOneHammerEliminationProp()
     {
         Singleton<GameStateMgr>.Instance.chooseProp = ChooseProp.None;
-        itemModel.UseItem(7);
+        itemModel.UseItem(ItemModel.HAMMER_ID);
         UnChooseUI();
         guanjiaModel.HammerResidualTimes--;
         UpdateView();
@@ -419,7 +419,7 @@ public class PlayMainView : View<PlayMainView>
     public void UseMagicWandProp()
     {
         Singleton<GameStateMgr>.Instance.chooseProp = ChooseProp.None;
-        itemModel.UseItem(8);
+        itemModel.UseItem(ItemModel.MAGIC_ID);
         UnChooseUI();
         guanjiaModel.MagicResidualTimes--;
         UpdateView();

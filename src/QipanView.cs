@@ -991,8 +991,8 @@ public class QipanView : View<QipanView>
             });
 
             var itemModel = (ItemModel)Model.GetModel(typeof(ItemModel));
-            Item itemTie = itemModel.GetItem(5);
-            GameObject missileGO = Singleton<HelpFunction>.Instance.CreateUIByItem(GameObject.Find("Canvas").transform, itemTie);
+            Item missileItem = itemModel.GetItem(ItemModel.VER_ELIMINATION_ID);
+            GameObject missileGO = Singleton<HelpFunction>.Instance.CreateUIByItem(GameObject.Find("Canvas").transform, missileItem);
             missileGO.transform.localPosition = GetGridPosition(6, qizi.Column);
             missileGO.transform.localScale *= 1.2f;
             // The missile flies from the bottom row to the top in 6 intervals, roughly matching
@@ -1019,8 +1019,8 @@ public class QipanView : View<QipanView>
                 });
             });
             var itemModel = (ItemModel)Model.GetModel(typeof(ItemModel));
-            Item itemTie = itemModel.GetItem(6);
-            GameObject missileGO = Singleton<HelpFunction>.Instance.CreateUIByItem(GameObject.Find("Canvas").transform, itemTie);
+            Item missileItem = itemModel.GetItem(ItemModel.HOR_ELIMINATION_ID);
+            GameObject missileGO = Singleton<HelpFunction>.Instance.CreateUIByItem(GameObject.Find("Canvas").transform, missileItem);
             missileGO.transform.localPosition = GetGridPosition(qizi.Row, 9);
             missileGO.transform.localScale *= 1.2f;
             // The missile flies from the rightmost column to the leftmost in 9 intervals.
