@@ -83,7 +83,7 @@ public class LineSegment
     /// <summary>
     /// Unlike the rest of the class, this uses x and y, since the Vector2 conversion drops z.
     /// </summary>
-    public bool IsDistanceThan(Vector3 point, float distance)
+    public bool IsDistanceLessThan(Vector3 point, float distance)
     {
         Vector2 p1 = point1;
         Vector2 p2 = point2;

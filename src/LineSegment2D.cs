@@ -83,7 +83,7 @@ public class LineSegment2D
         return false;
     }
 
-    public bool IsDistanceThan(Vector2 point, float distance)
+    public bool IsDistanceLessThan(Vector2 point, float distance)
     {
         Vector2 vecP = point2 - point;
         // Perpendicular distance to the infinite line, plus a projection check that keeps the

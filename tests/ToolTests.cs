@@ -316,9 +316,9 @@ public class ToolTests
         Assert.False(d.IsIntersect(Xz(1, 0, 3, 2)));
         Assert.True(d.IsAngleLessThan(Xz(0, 0, -1, -0.9f), 10));
         Assert.False(d.IsAngleLessThan(Xz(0, 0, 0, 1), 10));
-        Assert.True(x.IsDistanceThan(new Vector3(5, 1, 9), 2));
-        Assert.False(x.IsDistanceThan(new Vector3(5, 3, 0), 2));
-        Assert.False(x.IsDistanceThan(new Vector3(12, 1, 0), 2));
+        Assert.True(x.IsDistanceLessThan(new Vector3(5, 1, 9), 2));
+        Assert.False(x.IsDistanceLessThan(new Vector3(5, 3, 0), 2));
+        Assert.False(x.IsDistanceLessThan(new Vector3(12, 1, 0), 2));
 
         LineSegment2D s = P(0, 0, 2, 2), up = P(1, -1, 1, 1), h = P(0, 0, 10, 0);
         Assert.True(s.IsIntersect(Xy(0, 2, 2, 0, 5)));
@@ -328,9 +328,9 @@ public class ToolTests
         Assert.Equal(90, up.Angle);
         Assert.True(up.IsAngleLessThan(Xy(0, 0, 0.05f, -1), 10));
         Assert.False(up.IsAngleLessThan(Xy(0, 2, 2, 0), 10));
-        Assert.True(h.IsDistanceThan(new Vector2(5, 1), 2));
-        Assert.False(h.IsDistanceThan(new Vector2(5, 3), 2));
-        Assert.False(h.IsDistanceThan(new Vector2(12, 1), 2));
+        Assert.True(h.IsDistanceLessThan(new Vector2(5, 1), 2));
+        Assert.False(h.IsDistanceLessThan(new Vector2(5, 3), 2));
+        Assert.False(h.IsDistanceLessThan(new Vector2(12, 1), 2));
         Assert.Equal(3, h.Distance(new Vector2(20, -3)));
     }
 }
