@@ -707,8 +707,6 @@ public class QipanView : View<QipanView>
             var qizi = normalQiziList[UnityEngine.Random.Range(0, normalQiziList.Count)];
             normalQiziList.Remove(qizi);
             xiaochuList.Add(qizi);
-            if (normalQiziList.Count == 0)
-                break;
         }
 
         SendMessage("PASS_LEVEL_FASHE_QIZI", xiaochuList);
